@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class AnimStateThrow : StateMachineBehaviour
+{
+    private PlayerInteractive playerItem;
+
+    override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        base.OnStateExit(animator, stateInfo, layerIndex);
+
+        if (playerItem == null)
+        {
+            playerItem = animator.GetComponentInParent<PlayerInteractive>();
+        }
+
+        playerItem.ThrowFinish();
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class ValuableSO : ItemSO {
+    public ValuableType valuableType;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MachineAnimStateUp : StateMachineBehaviour
+{
+    private Machine machine;
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        if (!machine) { machine = animator.GetComponentInParent<Machine>(); }
+        machine.UpFinish();
+    }
+}

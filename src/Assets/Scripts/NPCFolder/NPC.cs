@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class NpcSO : ScriptableObject {
+    public string npcName;
+    public Texture texture;
+}

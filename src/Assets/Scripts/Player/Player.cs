@@ -1,0 +1,9 @@
+using TMPro;
+using UnityEngine;
+
+[CreateAssetMenu]
+public class PlayerSettingSO : ScriptableObject
+{
+    public float maxHp;
+    public float maxEnergy;
+}

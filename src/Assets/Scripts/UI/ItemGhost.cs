@@ -1,0 +1,10 @@
+using UnityEngine.UI;
+using UnityEngine;
+
+public class ItemGhost : MonoBehaviour
+{
+    [SerializeField] private CanvasGroup canvasGroup;
+    public void UpdateAs(InventoryItem item) {
+
+    }
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class PlayerPooler : MonoBehaviour
+{
+    [SerializeField, Range(1, 70)] private int bulletPoolerAmount;
+    [SerializeField, Range(1, 30)] private int bulletTracerAmount;
+    [SerializeField] private Bullet bulletRiflePrefab;
+    [SerializeField] private Bullet bulletPistolPrefab;
+    [SerializeField] private BulletTracer bulletTracerPrefab;
+    Transform bulletsHolder;
+    Queue<Bullet> rifleBulletPool = new Queue<Bullet>();
+    Queue<Bullet> pistolBulletPool = new Queue<Bullet>();
+    Queue<BulletTracer> bulletTracerPool = new Queue<BulletTracer>();
+
+    private void Awake()
+    {
+        bulletsHolder = new GameObject("Bullets Holder").transform;
+    }
+
+    private void Start()
+    {
+        for (int i = 0; i < bulletPoolerAmount; i++)
+        {
+            var bullet = Instantiate(bulletRiflePrefab, bulletsHolder);
+            bullet.Setup(this);
+            bullet.gameObject.SetActive(false);
+            rifleBulletPool.Enqueue(bullet);
+
+            var bullet1 = Instantiate(bulletPistolPrefab, bulletsHolder);
+            bullet1.Setup(this);
+            bullet1.gameObject.SetActive(false);
+            pistolBulletPool.Enqueue(bullet1);
+        }
+
+        for (int i = 0; i < bulletTracerAmount; i++)
+        {
+            var tracer = Instantiate(bulletTracerPrefab, bulletsHolder);
+            tracer.Setup(this);
+            tracer.gameObject.SetActive(false);
+            bulletTracerPool.Enqueue(tracer);
+        }
+    }
+
+    public Bullet GetBullet(BulletType bulletType)
+    {
+        Bullet bullet = null;
+        if (bulletType == BulletType.ForHg || bulletType == BulletType.ForMp)
+        {
+            bullet = pistolBulletPool.Dequeue();
+        }
+        else if (bulletType == BulletType.ForMg || bulletType == BulletType.ForRRifle)
+        {
+            bullet = rifleBulletPool.Dequeue();
+        }
+
+        if (bullet == null)
+        {
+            Debug.LogError("can't get bullet with type of : " + bulletType.ToString());
+        }
+        bullet.gameObject.SetActive(true);
+        return bullet;
+    }
+
+    public void RecycleBullet(Bullet bullet)
+    {
+        print("Recycle bulllet");
+        bullet.gameObject.SetActive(false);
+        var bulletType = bullet.bulletType;
+        if (bulletType == BulletType.ForHg || bulletType == BulletType.ForMp)
+        {
+            pistolBulletPool.Enqueue(bullet);
+        }
+        else if (bulletType == BulletType.ForMg || bulletType == BulletType.ForRRifle)
+        {
+            rifleBulletPool.Enqueue(bullet);
+        }
+    }
+
+    public BulletTracer GetBulletTracer()
+    {
+        var tracer = bulletTracerPool.Dequeue();
+        tracer.gameObject.SetActive(true);
+        return tracer;
+    }
+
+    public void RecycleBulletTracer(BulletTracer tracer)
+    {
+        tracer.gameObject.SetActive(false);
+        bulletTracerPool.Enqueue(tracer);
+    }
+
+}

@@ -1,0 +1,73 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using TMPro;
+
+public class UI_PickupDisplay : MonoBehaviour
+{
+    [SerializeField] RectTransform rectTransform;
+    [SerializeField] CanvasGroup canvasGroup;
+    [SerializeField] TextMeshProUGUI nameText;
+    [SerializeField] TextMeshProUGUI countText;
+    [SerializeField] float yOffset;
+
+    Vector2 startPos, endPos;
+
+    private void OnEnable()
+    {
+        startPos = rectTransform.anchoredPosition + yOffset * Vector2.up;
+        endPos = rectTransform.anchoredPosition;
+
+        canvasGroup.alpha = 0;
+    }
+
+    public void StartDisplay(ItemInfo info)
+    {
+        nameText.text = info.itemSO.name;
+        countText.text = $"x{info.count}";
+
+        StopAllCoroutines();
+
+        canvasGroup.alpha = 0;
+        rectTransform.anchoredPosition = startPos;
+
+        StartCoroutine(Display());
+    }
+
+    private IEnumerator Display()
+    {
+        var t = 0f;
+
+        var showTime = 0.3f;
+        var a = 0f;
+        while (t < 1f)
+        {
+            t += Time.deltaTime / showTime;
+            t = Mathf.Clamp01(t);
+
+            a = Easing.CubicEasingOut(t);
+            canvasGroup.alpha = a;
+            rectTransform.anchoredPosition = Vector2.Lerp(startPos, endPos, a);
+
+            yield return null;
+        }
+
+        var endShowTime = 2f;
+        yield return new WaitForSeconds(endShowTime);
+
+        var hideTime = 0.2f;
+        t = 0f;
+        a = 0f;
+        while (t < 1f)
+        {
+            t += Time.deltaTime / hideTime;
+            t = Mathf.Clamp01(t);
+
+            a = Easing.CubicEasingOut(t);
+            canvasGroup.alpha = 1f - a;
+            rectTransform.anchoredPosition = Vector2.Lerp(endPos, startPos, a);
+
+            yield return null;
+        }
+    }
+}

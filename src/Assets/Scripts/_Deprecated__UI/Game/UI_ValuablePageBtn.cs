@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+
+public class UI_ValuablePageBtn : MonoBehaviour, IPointerClickHandler
+{
+    UI_Inventory uiInventory;
+
+    public void Setup(UI_Inventory uiInventory)
+    {
+        this.uiInventory = uiInventory;
+    }
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        uiInventory.OpenValuableTypePage(this);
+    }
+}

@@ -1,0 +1,8 @@
+public enum AutoDoorType
+{
+    None,
+    A,
+    B,
+    AB,
+    O
+}

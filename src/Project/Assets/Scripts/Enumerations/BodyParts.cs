@@ -1,0 +1,5 @@
+public enum BodyParts
+{
+    Body,
+    Head
+}

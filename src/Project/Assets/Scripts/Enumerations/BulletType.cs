@@ -1,0 +1,8 @@
+public enum BulletType
+{
+    ForPistol,
+    ForRRifle,
+    ForSSRifle,
+    ForMg,
+    ForMp
+}

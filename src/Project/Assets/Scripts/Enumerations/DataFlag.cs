@@ -1,0 +1,6 @@
+public enum DataFlag
+{
+    None,
+    PlayerSave,
+    MapSave
+}

@@ -1,0 +1,5 @@
+public enum FaceDir
+{
+    Left = -1,
+    Right = 1
+}

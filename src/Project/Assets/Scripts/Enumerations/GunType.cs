@@ -1,0 +1,8 @@
+public enum GunType
+{
+    Pistol,
+    RRifle,
+    SSRifle,
+    Mg,
+    Mp
+}

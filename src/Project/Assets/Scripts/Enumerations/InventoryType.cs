@@ -1,0 +1,8 @@
+public enum ItemType
+{
+    Gun,
+    Bullet,
+    Medicine,
+    Valuables,
+    MapUse
+}

@@ -1,0 +1,20 @@
+public enum ItemUniqueType
+{
+    Bullet_Mg,
+    Bullet_Pistol,
+    Bullet_Rifle,
+    Gun_Mg,
+    Gun_Pistol,
+    Gun_Rifle,
+    A_Card,
+    B_Card,
+    AB_Card,
+    O_Card,
+    Medicine0,
+    Gun_Mp,
+    Bullet_Mp,
+    Npc1_Brain,
+    ID_Card01,
+    ID_Card02,
+    ID_Card03
+}

@@ -1,0 +1,7 @@
+public enum Language 
+{
+    English = 0,
+    SimplifiedChinese,
+    Japanese,
+    TraditionalChinese
+}

@@ -1,0 +1,6 @@
+public enum MapIndex
+{
+    None = -1,
+    OriginalLab,
+    Home
+}

@@ -1,0 +1,4 @@
+public enum SkinType
+{
+    Normal, R18
+}

@@ -1,0 +1,11 @@
+public enum TriggerType
+{
+    Item,
+    Switch,
+    Talker,
+    Elevator,
+    SaveMachine,
+    Terminal,
+    SupplyBox,
+    Recording
+}

@@ -1,0 +1,7 @@
+public enum ValuableType
+{
+    ID_Card,
+    Files,
+    Recording,
+    Special
+}

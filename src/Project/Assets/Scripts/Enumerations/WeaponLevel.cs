@@ -1,0 +1,6 @@
+public enum WeaponLevel
+{
+    Seconary,
+    Main,
+    Special
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct DialogInfo
+{
+    public AudioClip clip;
+    public string text;
+}

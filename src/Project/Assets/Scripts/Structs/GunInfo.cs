@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct BulletInfo
+{
+    public int clipCount;
+    public int totalCount;
+}

@@ -1,0 +1,5 @@
+public struct InventoryItemInfo {
+    public ItemType itemType;
+    public ItemUniqueType uniqueType;
+    public int count;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct ItemInfo
+{
+    public ItemSO itemSO;
+    public int count;
+}

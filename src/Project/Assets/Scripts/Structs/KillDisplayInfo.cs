@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public struct KillDisplayInfo
+{
+    public Sprite killCard;
+    public DamageType damageType;
+}

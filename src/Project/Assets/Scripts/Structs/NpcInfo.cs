@@ -1,0 +1,5 @@
+[System.Serializable]
+public struct NpcInfo 
+{
+    public CharacterState state;
+}

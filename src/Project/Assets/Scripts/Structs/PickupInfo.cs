@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct PickupInfo
+{
+    public Sprite sprite;
+    public string name;
+}

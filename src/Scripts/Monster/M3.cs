@@ -1,0 +1,3 @@
+public class M3 : SimpleMonster
+{
+}
