@@ -68,10 +68,15 @@ public abstract class MonsterBase : Entity, IDataSaver
 
     public void Save(ref GameSave gameData, MapSave mapData = null)
     {
+        mapData.enemyDictionary[guid.id] = new EnemyInfo { state = characterState, faceDir = faceDir, position = transform.position };
     }
 
     public void Load(GameSave gameData, MapSave mapSave = null)
     {
+        if (!mapSave.enemyDictionary.TryGetValue(guid.id, out EnemyInfo info)) { return; }
+        transform.position = info.position;
+        faceDir = info.faceDir;
+        LoadState(info.state);
     }
 
     public void LoadState(CharacterState state)

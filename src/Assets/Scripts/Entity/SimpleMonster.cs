@@ -63,7 +63,7 @@ public class SimpleMonster : MonsterBase
 
     private void Update()
     {
-        if (state == MonsterState.None)
+        if (state == MonsterState.Sleep)
         {
             return;
         }
@@ -436,7 +436,7 @@ public class SimpleMonster : MonsterBase
         AttackType attackType,
         GunSO gun = null)
     {
-        if (isDead || freeze || isWakingUp || state == MonsterState.None)
+        if (isDead || freeze || isWakingUp || state == MonsterState.Sleep)
         {
             return;
         }

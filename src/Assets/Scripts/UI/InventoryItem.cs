@@ -12,7 +12,7 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
     private CanvasGroup canvasGroup;
     private RectTransform rectTransform;
 
-    private UI_Inventory inventory;
+    private UI_InventoryPage inventory;
     private InventorySlot parentSlot;
 
     private Image image;
@@ -23,7 +23,7 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
         image = GetComponent<Image>();
     }
 
-    public void Setup(Canvas canvas, UI_Inventory inventory, InventorySlot slot, ItemSO itemSO, int count) {
+    public void Setup(Canvas canvas, UI_InventoryPage inventory, InventorySlot slot, ItemSO itemSO, int count) {
         this.canvas = canvas;
         this.inventory = inventory;
         parentSlot = slot;

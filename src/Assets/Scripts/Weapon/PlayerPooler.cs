@@ -45,7 +45,7 @@ public class PlayerPooler : MonoBehaviour
     public Bullet GetBullet(BulletType bulletType)
     {
         Bullet bullet = null;
-        if (bulletType == BulletType.ForHg || bulletType == BulletType.ForMp)
+        if (bulletType == BulletType.ForPistol || bulletType == BulletType.ForMp)
         {
             bullet = pistolBulletPool.Dequeue();
         }
@@ -67,7 +67,7 @@ public class PlayerPooler : MonoBehaviour
         print("Recycle bulllet");
         bullet.gameObject.SetActive(false);
         var bulletType = bullet.bulletType;
-        if (bulletType == BulletType.ForHg || bulletType == BulletType.ForMp)
+        if (bulletType == BulletType.ForPistol || bulletType == BulletType.ForMp)
         {
             pistolBulletPool.Enqueue(bullet);
         }

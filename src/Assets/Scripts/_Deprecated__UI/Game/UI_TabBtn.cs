@@ -4,9 +4,9 @@ using UnityEngine.EventSystems;
 
 public class UI_TabBtn : MonoBehaviour, IPointerEnterHandler, IPointerClickHandler, IPointerExitHandler, IPointerDownHandler
 {
-    UI_Inventory uiInventory;
+    UI_InventoryPage uiInventory;
 
-    public void Setup(UI_Inventory uiInventory)
+    public void Setup(UI_InventoryPage uiInventory)
     {
         this.uiInventory = uiInventory;
     }

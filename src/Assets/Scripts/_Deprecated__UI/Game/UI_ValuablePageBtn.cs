@@ -4,9 +4,9 @@ using UnityEngine.Events;
 
 public class UI_ValuablePageBtn : MonoBehaviour, IPointerClickHandler
 {
-    UI_Inventory uiInventory;
+    UI_InventoryPage uiInventory;
 
-    public void Setup(UI_Inventory uiInventory)
+    public void Setup(UI_InventoryPage uiInventory)
     {
         this.uiInventory = uiInventory;
     }

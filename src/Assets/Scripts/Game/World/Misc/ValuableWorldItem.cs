@@ -33,7 +33,7 @@ public class ValuableWorldItem : WorldTrigger, IDataSaver
         used = true;
 
         GameUI.Instance.StartItemDisplayPage(null, valuableSO);
-        Saves.Instance.Save(Saves.SaveFlag.INVENTORY | Saves.SaveFlag.SINGLE_MAP_OBJ, this, sceneIndex: MapIndex.None);
+        Saves.Instance.Save(Saves.SaveFlag.INVENTORY | Saves.SaveFlag.SINGLE_MAP_OBJ, this, mapIndex: MapIndex.None);
     }
 
     public void Load(GameSave gameData, MapSave mapData = null)

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GUID : MonoBehaviour
+{
+    public string id;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Entity : MonoBehaviour
+{
+    [SerializeField] protected Animator animator;
+    [SerializeField] protected WorldAudio audioPlayer;
+}

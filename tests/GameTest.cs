@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game from the example's scenes with a fresh data folder; the tests give the player's input
+/// through the example's commands, and call a state's behaviour as Unity's Animator would.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Session.Start(dataPath);
+    }
+
+    public void Dispose()
+    {
+        var errors = Host.errors.ToList();
+        Host.Reset();
+        Directory.Delete(dataPath, true);
+        Assert.Empty(errors);
+    }
+
+    protected static void Run(params string[] lines)
+    {
+        foreach (var line in lines) Session.Run(line);
+    }
+
+    /// <summary>From the main menu: an empty slot, the intro clicked through, the first map loaded.</summary>
+    protected static void StartNewGame()
+    {
+        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 0.5");
+        for (int i = 0; i < 20 && Engine.Instance.currentSceneIndex != SceneIndex.OriginalLab; i++)
+            Run("press Mouse0", "wait 0.5");
+        Run("wait 0.5");
+    }
+
+    protected static Player Player => Engine.player;
+
+    protected static T Find<T>(string name = null) where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
+    }
+
+    /// <summary>Puts the player at a point and runs a frame, so triggers see him there.</summary>
+    protected static void Place(float x, float y = 0)
+    {
+        Player.transform.position = new Vector3(x, y);
+        Host.Step();
+    }
+
+    protected static void Enter<T>(Animator animator, string state = "", float time = 0) where T : StateMachineBehaviour
+    {
+        ScriptableObject.CreateInstance<T>().OnStateEnter(animator, new AnimatorStateInfo(state, time), 0);
+    }
+
+    protected static void StateUpdate<T>(Animator animator, float time) where T : StateMachineBehaviour
+    {
+        ScriptableObject.CreateInstance<T>().OnStateUpdate(animator, new AnimatorStateInfo("", time), 0);
+    }
+
+    protected static void Exit<T>(Animator animator) where T : StateMachineBehaviour
+    {
+        ScriptableObject.CreateInstance<T>().OnStateExit(animator, new AnimatorStateInfo("", 1), 0);
+    }
+}
