@@ -311,7 +311,7 @@ public static class Scenes
         var rifleShell = Host.Prefab("RifleShell", typeof(Rigidbody2D));
         Obj("visual", 0, 0, rifleShell.transform);
         var tracer = Host.Prefab("BulletTracer");
-        pooler.Set("bulletPoolerAmount", 8).Set("bulletTracerAmount", 4)
+        pooler.Set("bulletPoolerAmount", 20).Set("bulletTracerAmount", 4)
             .Set("bulletPistolPrefab", shell.AddComponent<Bullet>())
             .Set("bulletRiflePrefab", rifleShell.AddComponent<Bullet>().Set("bulletType", BulletType.ForRRifle))
             .Set("bulletTracerPrefab", tracer.AddComponent<BulletTracer>());
@@ -425,7 +425,7 @@ public static class Scenes
         autoDoor.triggersHolder = Obj("Triggers", 0, 0, door.transform).transform;
         autoDoor.characterLayers = (1 << PlayerLayer) | (1 << MonsterLayer);
         autoDoor.openHeight = 2.5f;
-        Trigger<AutoDoorSwitch>("DoorSwitch", 24, 0, TriggerType.Switch, autoDoor.triggersHolder).Setup(autoDoor);
+        Trigger<AutoDoorSwitch>("DoorSwitch", -2, 0, TriggerType.Switch, autoDoor.triggersHolder).Setup(autoDoor);
 
         Machine<SaveMachine>("SaveMachine", 30);
         Machine<TransportMachine>("TransportMachine", 34).transportSceneIndex = SceneIndex.Home;
@@ -442,12 +442,12 @@ public static class Scenes
 
     private static void BuildElevator(float x)
     {
-        Box(Obj("Ledge", x - 6, 4.5f, null, TerrainLayer), 6, 0.5f, 2.9f, 0.25f);
+        Box(Obj("Ledge", x - 6, 4.5f, null, TerrainLayer), 6, 0.5f, 1.9f, 0.25f);
         var obj = Obj("Elevator", x, 0);
         var elevator = obj.AddComponent<Elevator>();
         var platform = Obj("Platform", 0, 0, obj.transform, TerrainLayer);
         Box(platform, 2, 0.2f, 0, -0.1f);
-        var platformController = platform.AddComponent<PlatformController>().Set("horizontalRayCount", 3).Set("verticalRayCount", 4);
+        var platformController = platform.AddComponent<PlatformController>().Set("horizontalRayCount", 3).Set("verticalRayCount", 5);
         platformController.elevator = elevator;
         platformController.passengerMask = (1 << PlayerLayer) | (1 << MonsterLayer);
         var area = Obj("ElevatorArea", 0, 0, obj.transform, TriggerLayer);
@@ -536,7 +536,7 @@ public static class Scenes
             simple.canInjured = true;
             visual.AddComponent<MonsterAnimEvents>().Set("stepAudioCount", 2);
             simple.Set("collision", obj.AddComponent<CharacterCollision>().Set("terrainLayer", 1 << TerrainLayer)
-                .Set("characterLayer", 1 << PlayerLayer).Set("horizontalRayCount", 4).Set("verticalRayCount", 3));
+                .Set("characterLayer", 0).Set("horizontalRayCount", 4).Set("verticalRayCount", 3));
         }
         return monster;
     }

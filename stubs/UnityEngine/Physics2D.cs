@@ -90,6 +90,8 @@ namespace UnityEngine
     {
         public const int AllLayers = ~0;
         public const int DefaultRaycastLayers = ~(1 << 2);
+        /// <summary>Shapes this close count as touching, so a trigger fires for a collider stopped against it, as in Unity.</summary>
+        public static float defaultContactOffset = 0.01f;
 
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
         private static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
@@ -156,10 +158,10 @@ namespace UnityEngine
             return true;
         }
 
-        internal static bool Overlap(Collider2D a, Collider2D b)
+        internal static bool Overlap(Collider2D a, Collider2D b, float offset = 0)
         {
             Bounds x = a.bounds, y = b.bounds;
-            return x.min.x < y.max.x && y.min.x < x.max.x && x.min.y < y.max.y && y.min.y < x.max.y;
+            return x.min.x < y.max.x + offset && y.min.x < x.max.x + offset && x.min.y < y.max.y + offset && y.min.y < x.max.y + offset;
         }
 
         internal static bool Touch(Collider2D a, Collider2D b)
@@ -177,7 +179,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider2D a = live[i], b = live[j];
-                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(a, b)) now.Add((a, b));
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(a, b, defaultContactOffset)) now.Add((a, b));
                 }
             foreach (var pair in contacts.Where(p => !now.Contains(p)).ToList()) Notify(pair, "OnTriggerExit2D");
             foreach (var pair in now.Where(p => !contacts.Contains(p)).ToList()) Notify(pair, "OnTriggerEnter2D");

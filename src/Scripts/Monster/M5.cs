@@ -47,7 +47,7 @@ public class M5 : SimpleMonster
 
     public void Wakeup(Terminal terminal)
     {
-        if (state != MonsterState.Idle) { return; }
+        if (state != MonsterState.Sleep) { return; }
         if (isWakingUp) { return; }
         this.terminal = terminal;
         animator.SetTrigger(anpropDown);

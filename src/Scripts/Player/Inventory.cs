@@ -89,12 +89,12 @@ public class Inventory : MonoBehaviour
         {
             var newCount = Mathf.Min(medicineCountDictionary[medicine] + count, medicine.maxCount);
             medicineCountDictionary[medicine] = newCount;
-            ui.UpdateWeaponPanel(null, medicine);
         }
         else
         {
             medicineCountDictionary[medicine] = count;
         }
+        ui.UpdateWeaponPanel(null, medicine);
 
         if (slotIndex != -1 && slotIndex < medicineSlots.Length)
         {

@@ -899,7 +899,7 @@ public class PlayerInteractive : MonoBehaviour
         if (Mathf.Abs(diffBase) >= Mathf.Abs(diffY))
             diffBase = diffY;
         diffBase = Mathf.Abs(diffBase) < Mathf.Abs(diffY) ? diffBase : diffY;
-        Vector2 cameraBorderPoint = new Vector2(diffBase / k, diffBase) + (Vector2)aimPointStart;
+        Vector2 cameraBorderPoint = new Vector2(k == 0 ? diffX : diffBase / k, diffBase) + (Vector2)aimPointStart;
 
         float distanceCameraToPoint = (cameraBorderPoint - (Vector2)GetBoneWorldPos(pistolAimTargetBone)).magnitude
             + (GetBoneWorldPos(aimBaseBone) - GetBoneWorldPos(pistolAimTargetBone)).magnitude;

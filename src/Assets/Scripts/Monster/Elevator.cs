@@ -101,6 +101,10 @@ public class Elevator : MonoBehaviour, IDataSaver
         {
             targetLevel = level;
         }
+        if (targetLevel < 0 || targetLevel >= levelPositions.Length)
+        {
+            return;
+        }
 
         isUsing = true;
         audio.Play("panel");
