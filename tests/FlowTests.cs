@@ -25,16 +25,6 @@ public class FlowTests : GameTest
         return value;
     }
 
-    private static void Transport()
-    {
-        var machine = Find<TransportMachine>("TransportMachine");
-        Place(34);
-        Exit<MachineAnimStateUp>(machine.GetComponentInChildren<Animator>());
-        Run("press E");
-        Exit<TransportMachineAnimStateSave1>(machine.GetComponentInChildren<Animator>());
-        Run("wait 0.5");
-    }
-
     [Fact]
     public void MainMenuShowsTheLogoThenOpensItsPages()
     {
@@ -77,14 +67,9 @@ public class FlowTests : GameTest
     {
         StartNewGame();
         Run("mouse 10 1", "hold D 50", "press E");
-        var machine = Find<SaveMachine>("SaveMachine");
-        Place(30);
-        Exit<MachineAnimStateUp>(machine.GetComponentInChildren<Animator>());
-        Run("press E");
-        Exit<SaveMachine_AnimStateSave>(machine.GetComponentInChildren<Animator>());
+        UseMachine<SaveMachine_AnimStateSave>("SaveMachine", 30);
 
-        Session.Start(dataPath);
-        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 1");
+        ContinueGame();
         Assert.Equal(SceneIndex.OriginalLab, Engine.Instance.currentSceneIndex);
         Assert.Equal(30, Player.transform.position.x, 2);
         Assert.False(Find<WorldItem>("Rifle").GetComponent<BoxCollider2D>().enabled);
@@ -155,7 +140,8 @@ public class FlowTests : GameTest
     public void TheTransportMachineTakesThePlayerHomeAndAContinueStartsThere()
     {
         StartNewGame();
-        Transport();
+        UseMachine<TransportMachineAnimStateSave1>("TransportMachine", 34);
+        Run("wait 0.5");
         Assert.Equal(SceneIndex.Home, Engine.Instance.currentSceneIndex);
         Assert.Equal(PlayerType.Home, Player.playerType);
         Assert.True(Find<PlayerInteractive>().GetComponentInChildren<MeshRenderer>(true).enabled);
@@ -164,8 +150,7 @@ public class FlowTests : GameTest
         Assert.Equal(MapIndex.Home, save.config.leaveMapIndex);
         Assert.Equal(34, save.mapSaves[(int)MapIndex.OriginalLab].playerPos.x, 2);
 
-        Session.Start(dataPath);
-        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 1");
+        ContinueGame();
         Assert.Equal(SceneIndex.Home, Engine.Instance.currentSceneIndex);
     }
 

@@ -41,6 +41,13 @@ public abstract class GameTest : IDisposable
         Run("wait 0.5");
     }
 
+    /// <summary>Launches the game again on the same data folder and continues the game in slot 0.</summary>
+    protected void ContinueGame()
+    {
+        Session.Start(dataPath);
+        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 1");
+    }
+
     protected static Player Player => Engine.player;
 
     protected static T Find<T>(string name = null) where T : Component
@@ -53,6 +60,16 @@ public abstract class GameTest : IDisposable
     {
         Player.transform.position = new Vector3(x, y);
         Host.Step();
+    }
+
+    /// <summary>Stands at a machine, lets it rise, uses it with E, and ends its use with the given state.</summary>
+    protected static void UseMachine<TUseState>(string name, float x) where TUseState : StateMachineBehaviour
+    {
+        var animator = Find<Machine>(name).GetComponentInChildren<Animator>();
+        Place(x);
+        Exit<MachineAnimStateUp>(animator);
+        Run("press E");
+        Exit<TUseState>(animator);
     }
 
     protected static void Enter<T>(Animator animator, string state = "", float time = 0) where T : StateMachineBehaviour

@@ -15,11 +15,7 @@ public class HomeTests : GameTest
     /// <summary>From the lab's transport machine to the Home scenes.</summary>
     private static void GoHome()
     {
-        var machine = Find<TransportMachine>("TransportMachine").transform.Find("visual").GetComponent<Animator>();
-        Place(34);
-        Exit<MachineAnimStateUp>(machine);
-        Run("press E");
-        Exit<TransportMachineAnimStateSave1>(machine);
+        UseMachine<TransportMachineAnimStateSave1>("TransportMachine", 34);
         Run("wait 1");
     }
 

@@ -10,12 +10,6 @@ public class UITests : GameTest
 {
     private static string Shown(string textName) => Find<TextMeshProUGUI>(textName).text;
 
-    private static void ContinueSlot0(string dataPath)
-    {
-        Session.Start(dataPath);
-        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 1");
-    }
-
     [Fact]
     public void PcTalksInTheChosenLanguageThenWaitsASecond()
     {
@@ -62,7 +56,7 @@ public class UITests : GameTest
         Assert.Equal("Brain", Shown("ItemName"));
         Assert.Contains(Player.GetComponent<Inventory>().valuablesList, v => v.uniqueType == ItemUniqueType.Npc1_Brain);
 
-        ContinueSlot0(dataPath);
+        ContinueGame();
         npc1 = Find<Npc1>("Npc1");
         Assert.True(npc1.GetComponentInChildren<Animator>().GetBool("Dead"));
         Place(9);
@@ -141,7 +135,7 @@ public class UITests : GameTest
         Run("press Tab", "wait 0.5");
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
 
-        ContinueSlot0(dataPath);
+        ContinueGame();
         Run("press Tab", "wait 0.5");
         Assert.NotNull(GameObject.Find("ACard"));
         Assert.Single(Find<UI_InventoryPage>().GetComponentsInChildren<UI_IconDisplay>(true), i => i.name.StartsWith("Icon"));

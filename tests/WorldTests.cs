@@ -53,7 +53,7 @@ public class WorldTests : GameTest
         Place(42);
         Run("press W", "wait 5");
         SaveAtMachine();
-        Relaunch();
+        ContinueGame();
 
         Assert.True(Find<AutoDoor>("AutoDoor").opening);
         Assert.Equal(2.5f, Find<AutoDoor>("AutoDoor").door.localPosition.y, 3);
@@ -129,7 +129,7 @@ public class WorldTests : GameTest
         Place(39);
         Assert.True(animator.GetBool("Down"));
 
-        Relaunch();
+        ContinueGame();
         Assert.Equal(30, Player.transform.position.x, 3);
         Assert.Equal("11", Find<TextMeshProUGUI>("ClipBullets").text);
     }
@@ -203,7 +203,7 @@ public class WorldTests : GameTest
         Assert.Equal(hpLeft, m1.GetHpPercent(), 3);
         Shoot(4, aimY);
         SaveAtMachine();
-        Relaunch();
+        ContinueGame();
 
         m1 = Find<M1>("M1");
         Assert.True(m1.isDead);
@@ -325,12 +325,6 @@ public class WorldTests : GameTest
         if (executed) Assert.Equal(name + "Card", KillCard());
     }
 
-    private void Relaunch()
-    {
-        Session.Start(dataPath);
-        Run("wait 8", "click Start", "wait 0.5", "click Slot0", "wait 1");
-    }
-
     private static void TakeDoorCard()
     {
         Place(19);
@@ -339,11 +333,7 @@ public class WorldTests : GameTest
 
     private static void SaveAtMachine()
     {
-        var animator = AnimatorOf(Find<SaveMachine>("SaveMachine"));
-        Place(30);
-        Exit<MachineAnimStateUp>(animator);
-        Run("press E");
-        Exit<SaveMachine_AnimStateSave>(animator);
+        UseMachine<SaveMachine_AnimStateSave>("SaveMachine", 30);
         Host.Step();
     }
 
