@@ -11,8 +11,6 @@ namespace UnityEngine
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         private readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
-        public float speed = 1f;
-
         public static int StringToHash(string name)
         {
             unchecked

@@ -31,11 +31,6 @@ namespace UnityEngine
 
     public sealed class TextAreaAttribute : PropertyAttribute { }
 
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute { }
 

@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-
         internal bool Simulated => enabled && !destroyed && gameObject.activeInHierarchy;
 
         public bool IsTouching(Collider2D other) => Simulated && other != null && other.Simulated && Physics2D.Touch(this, other);

@@ -11,9 +11,6 @@ namespace UnityEngine
 
         public static float time => (float)timeAsDouble;
         public static float deltaTime { get; private set; }
-        public static float unscaledTime => (float)realtimeAsDouble;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => (float)realtimeAsDouble;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -122,7 +119,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
         public static void DrawLine(Vector3 start, Vector3 end) { }

@@ -24,12 +24,8 @@ namespace UnityEngine.SceneManagement
         private static Scene? loading;
         private static int nextHandle = 1;
 
-        public static int sceneCount => loaded.Count;
-
         /// <summary>Registers the builder that makes the objects of the scene at that build index.</summary>
         public static void RegisterBuilder(int buildIndex, string name, Action build) => builders[buildIndex] = (name, build);
-
-        public static Scene GetSceneAt(int index) => loaded[index];
 
         public static Scene GetActiveScene() => loaded.Count > 0 ? loaded[0] : default;
 

@@ -70,10 +70,8 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; internal set; }
-        public float Delay { get; internal set; }
         public TrackEntry Next { get; internal set; }
     }
 
@@ -85,7 +83,7 @@ namespace Spine
 
         public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
         {
-            var entry = new TrackEntry { TrackIndex = trackIndex, Animation = animation, Loop = loop };
+            var entry = new TrackEntry { Animation = animation, Loop = loop };
             tracks[trackIndex] = entry;
             return entry;
         }
@@ -95,7 +93,7 @@ namespace Spine
             var last = GetCurrent(trackIndex);
             if (last == null) return SetAnimation(trackIndex, animation, loop);
             while (last.Next != null) last = last.Next;
-            last.Next = new TrackEntry { TrackIndex = trackIndex, Animation = animation, Loop = loop, Delay = delay };
+            last.Next = new TrackEntry { Animation = animation, Loop = loop };
             return last.Next;
         }
     }
