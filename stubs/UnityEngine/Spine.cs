@@ -1,5 +1,6 @@
-// A stand-in for the Spine runtime and spine-unity; not Spine. A skeleton has no exported data here:
-// FindBone gives a bone of that name at the skeleton's origin, and an animation state keeps its queue per track.
+// A stand-in for the Spine runtime and spine-unity that the Unity scripts use; not Unity and not Spine.
+// A skeleton has no exported data here: FindBone gives a bone of that name at the skeleton's origin, and an
+// animation state keeps its queue per track.
 using System.Collections.Generic;
 using UnityEngine;
 
