@@ -211,6 +211,20 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void AMonsterLoadedFromASaveFacesTheWayItWasSaved()
+    {
+        StartNewGame();
+        Find<M1>("M1").Flip();
+        SaveAtMachine();
+        ContinueGame();
+
+        var m1 = Find<M1>("M1");
+        Assert.Equal(1, m1.faceDir);
+        Assert.Equal(1, m1.GetComponentInChildren<Spine.Unity.SkeletonMecanim>().Skeleton.ScaleX);
+        Assert.True(m1.transform.Find("Attack0").localPosition.x > 0);
+    }
+
+    [Fact]
     public void KnifeInjuresTheMonsterOnce()
     {
         StartNewGame();

@@ -75,6 +75,7 @@ public abstract class MonsterBase : Entity, IDataSaver
     {
         if (!mapSave.enemyDictionary.TryGetValue(guid.id, out EnemyInfo info)) { return; }
         transform.position = info.position;
+        if (info.faceDir != faceDir && this is SimpleMonster simpleMonster) { simpleMonster.Flip(); }
         faceDir = info.faceDir;
         LoadState(info.state);
     }
