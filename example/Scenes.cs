@@ -178,8 +178,11 @@ public static class Scenes
         for (int i = 0; i < slots.Length; i++)
         {
             var slot = Ui("Slot" + i, Page(GameUI.Pages.GameSaveSlot));
-            slots[i] = slot.AddComponent<UI_SaveSlot>().Set("stringEvent", slot.AddComponent<LocalizeStringEvent>())
-                .Set("text", Text("Slot" + i + "Text", slot.transform)).Set("clearBtn", Btn("Slot" + i + "Clear", slot.transform))
+            var slotText = Text("Slot" + i + "Text", slot.transform);
+            var stringEvent = slot.AddComponent<LocalizeStringEvent>();
+            stringEvent.OnUpdateString.AddListener(slotText.SetText);
+            slots[i] = slot.AddComponent<UI_SaveSlot>().Set("stringEvent", stringEvent)
+                .Set("text", slotText).Set("clearBtn", Btn("Slot" + i + "Clear", slot.transform))
                 .Set("yesBtn", Btn("Slot" + i + "Yes", slot.transform, false)).Set("noBtn", Btn("Slot" + i + "No", slot.transform, false));
         }
         Btn("SlotBack", Page(GameUI.Pages.GameSaveSlot)).onClick.AddListener(ui.PopPage);
@@ -256,14 +259,14 @@ public static class Scenes
         var pooler = obj.AddComponent<PlayerPooler>();
 
         var combat = Obj("CombatVisual", 0, 0, obj.transform);
-        var combatAnimator = combat.AddComponent<Animator>();
+        var combatAnimator = Animated(combat, CombatController());
         var combatSM = combat.AddComponent<SkeletonMecanim>();
         combat.AddComponent<CombatAnimationEvents>().Set("playerInteractive", interactive).Set("audio", audio);
         foreach (var bone in new[] { "pistolAimTarget", "rifleAimTarget", "mgAimTarget", "mp5AimTarget", "bulletFall", "aimBase" })
             combatSM.Skeleton.FindBone(bone).SetLocalPosition(new Vector2(bone == "aimBase" ? 0.2f : 0.5f, 1.3f));
         var home = Obj("HomeVisual", 0, 0, obj.transform);
         home.SetActive(false);
-        var homeAnimator = home.AddComponent<Animator>();
+        var homeAnimator = Animated(home, HomeController());
         var homeSM = home.AddComponent<SkeletonMecanim>();
         home.AddComponent<HomeAnimationEvents>().Set("audio", audio);
         var executeLight = Obj("ExecuteFlashlight", 0, 1, obj.transform);
@@ -380,6 +383,7 @@ public static class Scenes
     private static void BuildOriginalLab0()
     {
         Ground("Ground0", -10, 100);
+        Wall("WestWall", -10);
         var items = Saves.Instance;
 
         var rifle = Trigger<WorldItem>("Rifle", 3, 0, TriggerType.Item);
@@ -394,7 +398,7 @@ public static class Scenes
         var npc1 = Trigger<Npc1>("Npc1", 9, 0, TriggerType.Talker);
         npc1.dialogIcon = Sprite("Npc1Icon");
         npc1.dialog = Dialog(("Take it.", "拿去吧。", "持っていけ。", "拿去吧。"));
-        npc1.Set("guid", Guid(npc1, "lab.npc1")).Set("animator", Obj("visual", 0, 0, npc1.transform).AddComponent<Animator>())
+        npc1.Set("guid", Guid(npc1, "lab.npc1")).Set("animator", Animated(Obj("visual", 0, 0, npc1.transform), Npc1Controller()))
             .Set("itemSO", items.GetItemSO(ItemUniqueType.Npc1_Brain)).Set("source", npc1.gameObject.AddComponent<AudioSource>())
             .Set("behindWallObj", Obj("BehindWall", 0.5f, 0, npc1.transform));
         var npc2 = Trigger<Npc2>("Npc2", 11, 0, TriggerType.Talker);
@@ -427,22 +431,24 @@ public static class Scenes
         autoDoor.openHeight = 2.5f;
         Trigger<AutoDoorSwitch>("DoorSwitch", -2, 0, TriggerType.Switch, autoDoor.triggersHolder).Setup(autoDoor);
 
-        Machine<SaveMachine>("SaveMachine", 30);
-        Machine<TransportMachine>("TransportMachine", 34).transportSceneIndex = SceneIndex.Home;
+        Machine<SaveMachine>("SaveMachine", 30, "Save", Behaviour<SaveMachine_AnimStateSave>());
+        Machine<TransportMachine>("TransportMachine", 34, "Save1", Behaviour<TransportMachineAnimStateSave1>()).transportSceneIndex = SceneIndex.Home;
         BuildElevator(42);
     }
 
-    private static T Machine<T>(string name, float x) where T : Machine
+    private static T Machine<T>(string name, float x, string useState, StateMachineBehaviour useFinish) where T : Machine
     {
         var machine = Trigger<T>(name, x, 0, TriggerType.SaveMachine);
         var visual = Obj("visual", 0, 0, machine.transform);
-        return machine.Set("skeletonMecanim", visual.AddComponent<SkeletonMecanim>()).Set("animator", visual.AddComponent<Animator>())
+        return machine.Set("skeletonMecanim", visual.AddComponent<SkeletonMecanim>()).Set("animator", Animated(visual, MachineController(useState, useFinish)))
             .Set("playerBoneName", "player");
     }
 
     private static void BuildElevator(float x)
     {
-        Box(Obj("Ledge", x - 6, 4.5f, null, TerrainLayer), 6, 0.5f, 1.9f, 0.25f);
+        Box(Obj("Ledge", x - 6, 5.5f, null, TerrainLayer), 6, 0.5f, 1.9f, 0.25f);
+        Box(Obj("RightLedge", x + 4.1f, 5.5f, null, TerrainLayer), 6, 0.5f, 0, 0.25f);
+        Trap<Trap1>("Trap1", x + 5, 6).doTrapCheck = true;
         var obj = Obj("Elevator", x, 0);
         var elevator = obj.AddComponent<Elevator>();
         var platform = Obj("Platform", 0, 0, obj.transform, TerrainLayer);
@@ -461,9 +467,9 @@ public static class Scenes
         elevator.audio = Audio(obj, "panel", "start", "running", "arrive", "elevatorSwitch");
         elevator.characterLayer = (1 << PlayerLayer) | (1 << MonsterLayer);
         elevator.underCheckCollider = Box(Obj("UnderCheck", 0, -0.2f, platform.transform, TriggerLayer), 1.8f, 1.8f, 0, -0.9f, true);
-        elevator.levelPositions = new[] { Vector2.zero, new Vector2(0, 5) };
+        elevator.levelPositions = new[] { Vector2.zero, new Vector2(0, 6) };
         for (int level = 0; level < 2; level++)
-            Trigger<ElevatorPanel>("ElevatorPanel" + level, -2, level * 5, TriggerType.Elevator, obj.transform).levelIndex = level;
+            Trigger<ElevatorPanel>("ElevatorPanel" + level, -2, level * 6, TriggerType.Elevator, obj.transform).levelIndex = level;
     }
 
     private static void BuildOriginalLab1()
@@ -475,7 +481,7 @@ public static class Scenes
         Monster<M6>("M6", 115, MonsterType.M6, MonsterState.Idle).Set("bodyBoneName", "body").Set("attackBoneName", "attack");
         var m4 = Monster<M4>("M4", 130, MonsterType.M4, MonsterState.Idle);
         m4.Set("checkCollider", Box(m4.gameObject, 0.8f, 1.8f, 0, 0.9f, true));
-        Trap<Trap1>("Trap1", 140).doTrapCheck = true;
+        m4.gameObject.layer = 0; // it never moves: its body does not block the corridor once it is dead
         var trap2 = Trap<Trap2>("Trap2", 150).Set("hitBoneName", "hit");
         trap2.skeletonMecanim.gameObject.AddComponent<TrapAnimationEvents>().Set("trap", trap2).Set("audio", trap2.GetComponent<WorldAudio>());
 
@@ -512,7 +518,7 @@ public static class Scenes
         setting.hearDst = 3;
         setting.moveSpeed = 2;
         setting.accTime = 0.2f;
-        monster.Set("animator", visual.AddComponent<Animator>()).Set("guid", Guid(monster, "lab." + name))
+        monster.Set("animator", Animated(visual, MonsterController(monster, attacks))).Set("guid", Guid(monster, "lab." + name))
             .Set("skeletonMecanim", visual.AddComponent<SkeletonMecanim>()).Set("boxCollider", box)
             .Set("audioPlayer", Audio(obj, "attack0", "attack1", "attack2", "dead0", "dead1", "execute", "down", "step0", "step1"));
         monster.monsterSetting = setting;
@@ -550,12 +556,12 @@ public static class Scenes
         return area;
     }
 
-    private static T Trap<T>(string name, float x) where T : Trap
+    private static T Trap<T>(string name, float x, float y = 0) where T : Trap
     {
-        var obj = Obj(name, x, 0);
+        var obj = Obj(name, x, y);
         var trap = obj.AddComponent<T>();
         var visual = Obj("visual", 0, 0, obj.transform);
-        trap.Set("animator", visual.AddComponent<Animator>()).Set("audioPlayer", Audio(obj, "execute", "idle0", "idle1"));
+        trap.Set("animator", Animated(visual, TrapController(trap is Trap2))).Set("audioPlayer", Audio(obj, "execute", "idle0", "idle1"));
         trap.killcard = Sprite(name + "Card");
         trap.skeletonMecanim = visual.AddComponent<SkeletonMecanim>();
         trap.hitCollider = Box(Obj("HitBox", 0, 0, obj.transform, TriggerLayer), 1, 1.5f, 0, 0.75f, true);
@@ -564,7 +570,7 @@ public static class Scenes
 
     private static Animator SpineHandler(GameObject visual)
     {
-        var animator = visual.AddComponent<Animator>();
+        var animator = Animated(visual, Npc2Controller());
         var skeletonAnimation = visual.AddComponent<SkeletonAnimation>();
         var handler = visual.AddComponent<SkeletonAnimationHandler>().Set("skeletonAnimation", skeletonAnimation)
             .Set("mecanim", visual.AddComponent<SkeletonMecanim>());
@@ -601,6 +607,156 @@ public static class Scenes
     }
 
     private static void Ground(string name, float from, float to) => Box(Obj(name, (from + to) / 2, 0, null, TerrainLayer), to - from, 1, 0, -0.5f);
+
+    #endregion
+
+    #region Animator controllers
+
+    private static Animator Animated(GameObject obj, RuntimeAnimatorController controller)
+    {
+        var animator = obj.AddComponent<Animator>();
+        animator.runtimeAnimatorController = controller;
+        return animator;
+    }
+
+    private static T Behaviour<T>() where T : StateMachineBehaviour => ScriptableObject.CreateInstance<T>();
+
+    /// <summary>A state that any state enters on the trigger, and that goes back to Idle at its end.</summary>
+    private static AnimatorState Action(RuntimeAnimatorController controller, string name, float length, string trigger, params StateMachineBehaviour[] behaviours)
+    {
+        controller.AddTransition(null, name, trigger);
+        return controller.AddState(name, length, behaviours).Then("Idle");
+    }
+
+    /// <summary>A state that any state enters on the trigger of its name, and that stays at its end.</summary>
+    private static void Last(RuntimeAnimatorController controller, string name, float length, params StateMachineBehaviour[] behaviours)
+    {
+        controller.AddTransition(null, name, name);
+        controller.AddState(name, length, behaviours);
+    }
+
+    /// <summary>Idle and a looping move with its footsteps, one way on Speed above zero and back at zero.</summary>
+    private static void Locomotion(RuntimeAnimatorController controller, string move, float length)
+    {
+        controller.AddState("Idle", 1).Loop();
+        controller.AddState(move, length).Loop().Event(0, "Footsteps").Event(length / 2, "Footsteps");
+        controller.AddTransition("Idle", move, "Speed", AnimatorConditionMode.Greater, 0.01f);
+        controller.AddTransition(move, "Idle", "Speed", AnimatorConditionMode.Less, 0.01f);
+    }
+
+    private static RuntimeAnimatorController CombatController()
+    {
+        var controller = new RuntimeAnimatorController();
+        Locomotion(controller, "Run", 0.6f);
+        controller.AddState("Jump", 0.5f).Loop();
+        controller.AddState("Fall", 0.5f, Behaviour<AnimStateJumpDownImmdiately>()).Loop();
+        controller.AddState("JumpDown", 0.2f, Behaviour<AnimStateJumpDown>()).Then("Idle");
+        foreach (var from in new[] { "Idle", "Run" })
+        {
+            controller.AddTransition(from, "Jump", "VelocityY", AnimatorConditionMode.Greater, 0.1f);
+            controller.AddTransition(from, "Fall", "IsGrounded", AnimatorConditionMode.IfNot);
+        }
+        controller.AddTransition("Jump", "JumpDown", "IsGrounded", AnimatorConditionMode.If);
+        controller.AddTransition("Fall", "Idle", "IsGrounded", AnimatorConditionMode.If);
+
+        Action(controller, "Shoot", 0.1f, "Shoot", Behaviour<AnimStateShoot>());
+        Action(controller, "Reload", 1, "Reloading", Behaviour<AnimStateReload>()).Event(0.6f, "Reload0");
+        Action(controller, "CloseCombat", 0.5f, "CloseCombat", Behaviour<AnimStateCloseCombat>()).Event(0.2f, "CloseCombat").Event(0.3f, "CloseCombat");
+        Action(controller, "Injection", 1, "Injecting0", Behaviour<AnimStateInjection>()).Event(0.5f, "Injection");
+        controller.AddTransition(null, "Injection", "Injecting1");
+        controller.AddState("SwitchWeapon", 0.4f, Behaviour<AnimStateSwitchWeapon>()).Then("Idle");
+        foreach (var gun in new[] { "Pistol", "Rifle", "Mg", "Mp5" })
+        {
+            controller.AddTransition(null, "SwitchWeapon", "SwitchTo" + gun);
+            controller.AddTransition(null, "SwitchWeapon", "Using" + gun);
+        }
+        Action(controller, "Throw", 0.6f, "Throwing", Behaviour<AnimStateThrow>());
+        Action(controller, "Injured", 0.3f, "Injured", Behaviour<AnimStateInjured>());
+        Last(controller, "Killed", 1, Behaviour<AnimStateKilled>());
+        return controller;
+    }
+
+    private static RuntimeAnimatorController HomeController()
+    {
+        var controller = new RuntimeAnimatorController();
+        Locomotion(controller, "Walk", 0.8f);
+        foreach (var type in Enum.GetValues<PlayerInteractive.HomeInteractives>())
+        {
+            var finish = Behaviour<AnimStateHomeFinish>();
+            finish.type = type;
+            Action(controller, type.ToString(), type == PlayerInteractive.HomeInteractives.ChangeCloth ? 2 : 3, type.ToString(), finish);
+        }
+        return controller;
+    }
+
+    private static RuntimeAnimatorController MachineController(string useState, StateMachineBehaviour useFinish)
+    {
+        var controller = new RuntimeAnimatorController();
+        controller.AddState("Closed", 1).Loop();
+        controller.AddState("Up", 1, Behaviour<MachineAnimStateUp>()).Then("Opened");
+        controller.AddState("Opened", 1).Loop();
+        controller.AddState("Down", 1, Behaviour<MachineAnimStateDown>()).Then("Closed");
+        controller.AddState("Save0", 1, Behaviour<MachineAnimStateSave0>()).Then(useState);
+        controller.AddState(useState, 1, useFinish).Then("Opened");
+        controller.AddTransition(null, "Up", "Up");
+        controller.AddTransition(null, "Down", "Down");
+        controller.AddTransition(null, "Save0", "Use");
+        return controller;
+    }
+
+    private static RuntimeAnimatorController MonsterController(MonsterBase monster, int attacks)
+    {
+        var controller = new RuntimeAnimatorController();
+        bool simple = monster is SimpleMonster;
+        if (monster is M5)
+        {
+            controller.AddState("Sleep", 1).Loop();
+            Action(controller, "Down", 1.5f, "Down", Behaviour<M5AnimStateDown>());
+            controller.AddTransition(null, "Idle", "Idle");
+        }
+        Locomotion(controller, "Walk", 0.8f);
+        for (int i = 0; simple && i < attacks; i++)
+        {
+            Action(controller, "Attack" + i, i == 2 ? 1.4f : 0.8f, "Attack" + i, Behaviour<MonsterAnimStateAttack>())
+                .Event(i == 2 ? 0 : 0.3f, $"Attack{i}Begin").Event(i == 2 ? 1.2f : 0.5f, $"Attack{i}End");
+        }
+        Action(controller, "Injured", 0.4f, "Injured", simple ? new StateMachineBehaviour[] { Behaviour<MonsterAnimStateInjured>() } : new StateMachineBehaviour[0]);
+        Last(controller, "Dead0", 1);
+        Last(controller, "Dead1", 1);
+        Last(controller, "Execute", 2, Behaviour<AnimStateExecute>());
+        return controller;
+    }
+
+    private static RuntimeAnimatorController TrapController(bool attackWindow)
+    {
+        var controller = new RuntimeAnimatorController();
+        var idle = controller.AddState("Idle", 4).Loop();
+        if (attackWindow)
+        {
+            idle.Event(0, "Idle0Begin").Event(1, "Attack0Begin").Event(1.4f, "Attack0End")
+                .Event(2, "Idle1Begin").Event(3, "Attack1Begin").Event(3.4f, "Attack2End");
+        }
+        Last(controller, "Execute", 2, Behaviour<AnimStateExecute>());
+        return controller;
+    }
+
+    private static RuntimeAnimatorController Npc1Controller()
+    {
+        var controller = new RuntimeAnimatorController();
+        controller.AddState("Idle", 1).Loop();
+        Action(controller, "Look", 1, "Look");
+        Action(controller, "Brain", 2, "Brain", Behaviour<Npc1AnimStateBrain>()).Then("Dead");
+        Last(controller, "Dead", 1);
+        return controller;
+    }
+
+    private static RuntimeAnimatorController Npc2Controller()
+    {
+        var controller = new RuntimeAnimatorController();
+        controller.AddState("Idle", 1, Behaviour<MecanimToAnimationHandler>()).Loop();
+        Action(controller, "Change", 2, "Change", Behaviour<MecanimToAnimationHandler>(), Behaviour<Npc2AnimStateChange>());
+        return controller;
+    }
 
     #endregion
 

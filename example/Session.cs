@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The engine's part: loads the Engine scene, turns the player's keyboard and mouse lines into input and
@@ -23,7 +24,7 @@ public static class Session
         Host.Step();
     }
 
-    /// <summary>press KEY, hold KEY N, mouse X Y, click NAME or wait S.</summary>
+    /// <summary>press KEY, hold KEY N, down KEY, up KEY, mouse X Y, click NAME, set NAME VALUE or wait S.</summary>
     public static void Run(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -35,6 +36,11 @@ public static class Session
             case "hold":
                 Hold(Enum.Parse<KeyCode>(words[1]), int.Parse(words[2]));
                 break;
+            case "down":
+            case "up":
+                Input.SetKey(Enum.Parse<KeyCode>(words[1]), words[0] == "down");
+                Host.Step();
+                break;
             case "mouse":
                 var point = new Vector3(Number(words[1]), Number(words[2]));
                 Input.mousePosition = Camera.main != null ? Camera.main.WorldToScreenPoint(point) : point;
@@ -44,6 +50,13 @@ public static class Session
                 var target = GameObject.Find(words[1]) ?? throw new ArgumentException("nothing on screen named " + words[1]);
                 foreach (var handler in target.GetComponents<IPointerClickHandler>())
                     handler.OnPointerClick(new PointerEventData(EventSystem.current) { position = Input.mousePosition });
+                Host.Step();
+                break;
+            case "set":
+                var control = GameObject.Find(words[1]) ?? throw new ArgumentException("nothing on screen named " + words[1]);
+                if (control.TryGetComponent(out Slider slider)) slider.value = Number(words[2]);
+                else if (control.TryGetComponent(out Toggle toggle)) toggle.isOn = words[2] == "1" || words[2] == "true";
+                else control.GetComponent<TMP_Dropdown>().value = int.Parse(words[2]);
                 Host.Step();
                 break;
             case "wait":

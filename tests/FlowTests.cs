@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Localization.Settings;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -67,7 +66,7 @@ public class FlowTests : GameTest
     {
         StartNewGame();
         Run("mouse 10 1", "hold D 50", "press E");
-        UseMachine<SaveMachine_AnimStateSave>("SaveMachine", 30);
+        UseMachine(30);
 
         ContinueGame();
         Assert.Equal(SceneIndex.OriginalLab, Engine.Instance.currentSceneIndex);
@@ -77,16 +76,22 @@ public class FlowTests : GameTest
     }
 
     [Fact]
-    public void ClearingASlotAsksBeforeDeletingItsFile()
+    public void AUsedSlotShowsItsNameInTheLanguageAndClearingItAsksBeforeDeletingItsFile()
     {
         StartNewGame();
         Session.Start(dataPath);
-        Run("wait 8", "click Start", "wait 0.5", "click Slot0Clear", "click Slot0No");
+        Run("wait 8", "click Start", "wait 0.5");
+        Assert.Equal("Save 1", Find<TextMeshProUGUI>("Slot0Text").text);
+        Assert.Equal("Empty Slot", Find<TextMeshProUGUI>("Slot1Text").text);
+        Run("press Escape", "wait 0.5", "click Option", "wait 0.5", "set Language 2", "press Escape", "wait 0.5", "click Start", "wait 0.5");
+        Assert.Equal("セーブ 1", Find<TextMeshProUGUI>("Slot0Text").text);
+
+        Run("click Slot0Clear", "click Slot0No");
         Assert.True(File.Exists(SavePath(0)));
 
         Run("click Slot0Clear", "click Slot0Yes");
         Assert.False(File.Exists(SavePath(0)));
-        Assert.Equal("Empty Slot", Find<TextMeshProUGUI>("Slot0Text").text);
+        Assert.Equal("空きスロット", Find<TextMeshProUGUI>("Slot0Text").text);
     }
 
     [Fact]
@@ -96,13 +101,9 @@ public class FlowTests : GameTest
         Assert.Equal(0.8f, defaults.masterVolume);
         Assert.Equal(Mathf.Log10(0.8f) * 20, Mixer("masterVolume"), 3);
 
-        Run("wait 8", "click Option", "wait 0.5");
-        Find<Slider>("Sfx").value = 0.5f;
-        Find<Toggle>("FullScreen").isOn = true;
-        Find<Toggle>("DisableExecuteAnimation").isOn = true;
-        Find<TMP_Dropdown>("Resolution").value = (int)ResolutionFlag._720p;
-        Find<TMP_Dropdown>("Language").value = (int)Language.Japanese;
-        Assert.Equal(Mathf.Log10(0.5f) * 20, Mixer("sfxVolume"), 3);
+        Run("wait 8", "click Option", "wait 0.5", "set Master 0.5", "set FullScreen 1", "set DisableExecuteAnimation 1",
+            $"set Resolution {(int)ResolutionFlag._720p}", $"set Language {(int)Language.Japanese}");
+        Assert.Equal(Mathf.Log10(0.5f) * 20, Mixer("masterVolume"), 3);
         Assert.True(Screen.fullScreen);
         Assert.True(Engine.Instance.disableExecuteAnimation);
         Assert.Equal(1280, Screen.width);
@@ -114,7 +115,7 @@ public class FlowTests : GameTest
         Run("wait 0.5");
         Assert.Equal(Language.Japanese, Engine.language);
         Assert.True(Engine.Instance.disableExecuteAnimation);
-        Assert.Equal(Mathf.Log10(0.5f) * 20, Mixer("sfxVolume"), 3);
+        Assert.Equal(Mathf.Log10(0.5f) * 20, Mixer("masterVolume"), 3);
     }
 
     [Fact]
@@ -140,11 +141,13 @@ public class FlowTests : GameTest
     public void TheTransportMachineTakesThePlayerHomeAndAContinueStartsThere()
     {
         StartNewGame();
-        UseMachine<TransportMachineAnimStateSave1>("TransportMachine", 34);
+        UseMachine(34);
         Run("wait 0.5");
         Assert.Equal(SceneIndex.Home, Engine.Instance.currentSceneIndex);
         Assert.Equal(PlayerType.Home, Player.playerType);
         Assert.True(Find<PlayerInteractive>().GetComponentInChildren<MeshRenderer>(true).enabled);
+        Run("press E");
+        Assert.False(Player.GetComponent<PlayerInteractive>().isHiding);
 
         var save = GameSave.Deserialize(File.ReadAllLines(SavePath(0)));
         Assert.Equal(MapIndex.Home, save.config.leaveMapIndex);

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// Starts the game from the example's scenes with a fresh data folder; the tests give the player's input
-/// through the example's commands, and call a state's behaviour as Unity's Animator would.
+/// through the example's commands, and the scenes' animators play the states to their ends.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -62,28 +62,15 @@ public abstract class GameTest : IDisposable
         Host.Step();
     }
 
-    /// <summary>Stands at a machine, lets it rise, uses it with E, and ends its use with the given state.</summary>
-    protected static void UseMachine<TUseState>(string name, float x) where TUseState : StateMachineBehaviour
+    /// <summary>Stands at a machine, lets it rise, uses it with E and lets its use play to the end.</summary>
+    protected static void UseMachine(float x)
     {
-        var animator = Find<Machine>(name).GetComponentInChildren<Animator>();
         Place(x);
-        Exit<MachineAnimStateUp>(animator);
-        Run("press E");
-        Exit<TUseState>(animator);
+        Run("wait 1.1", "press E", "wait 2.1");
     }
 
-    protected static void Enter<T>(Animator animator, string state = "", float time = 0) where T : StateMachineBehaviour
-    {
-        ScriptableObject.CreateInstance<T>().OnStateEnter(animator, new AnimatorStateInfo(state, time), 0);
-    }
+    protected static Animator AnimatorOf(Component owner) => owner.GetComponentInChildren<Animator>();
 
-    protected static void StateUpdate<T>(Animator animator, float time) where T : StateMachineBehaviour
-    {
-        ScriptableObject.CreateInstance<T>().OnStateUpdate(animator, new AnimatorStateInfo("", time), 0);
-    }
-
-    protected static void Exit<T>(Animator animator) where T : StateMachineBehaviour
-    {
-        ScriptableObject.CreateInstance<T>().OnStateExit(animator, new AnimatorStateInfo("", 1), 0);
-    }
+    /// <summary>Whether the animator plays the named state.</summary>
+    protected static bool Plays(Animator animator, string state) => animator.GetCurrentAnimatorStateInfo(0).IsName(state);
 }

@@ -15,17 +15,8 @@ public class HomeTests : GameTest
     /// <summary>From the lab's transport machine to the Home scenes.</summary>
     private static void GoHome()
     {
-        UseMachine<TransportMachineAnimStateSave1>("TransportMachine", 34);
+        UseMachine(34);
         Run("wait 1");
-    }
-
-    /// <summary>The end of a home animation as the home animator plays it: its last update, then its exit.</summary>
-    private static void HomeAnimationEnds(PlayerInteractive.HomeInteractives type, bool exit = true)
-    {
-        var state = ScriptableObject.CreateInstance<AnimStateHomeFinish>();
-        state.type = type;
-        state.OnStateUpdate(Interactive.homeAnimator, new AnimatorStateInfo("", 1), 0);
-        if (exit) state.OnStateExit(Interactive.homeAnimator, new AnimatorStateInfo("", 1), 0);
     }
 
     private static AudioSource Sound(WorldAudio audio, string name) => audio.worldSounds.First(s => s.clipName == name).volume2D.source;
@@ -33,24 +24,24 @@ public class HomeTests : GameTest
     private static AudioSource UiSound(string name) => GameAudio.Instance.uiSounds.First(s => s.clipName == name).source;
 
     /// <summary>The icon's alpha on each frame while a key is held.</summary>
-    private static float[] Alphas(SpriteRenderer icon, KeyCode key, int frames)
+    private static float[] Alphas(SpriteRenderer icon, string key, int frames)
     {
-        Input.SetKey(key, true);
+        Run("down " + key);
         var alphas = Enumerable.Range(0, frames).Select(_ =>
         {
             Host.Step();
             return icon.color.a;
         }).ToArray();
-        Input.SetKey(key, false);
+        Run("up " + key);
         return alphas;
     }
 
     [Theory]
-    [InlineData(2f, PlayerInteractive.HomeInteractives.Eat, "Eat", "eat")]
-    [InlineData(5.5f, PlayerInteractive.HomeInteractives.Toilet, "Toilet", "toilet")]
-    [InlineData(10f, PlayerInteractive.HomeInteractives.ChangeCloth, "ChangeCloth", "changeCloth")]
-    [InlineData(8f, PlayerInteractive.HomeInteractives.Shower, "Shower", "shower")]
-    public void HomeTriggerPlaysItsAnimationWithInputAndCameraLockedUntilItEnds(float x, PlayerInteractive.HomeInteractives type, string trigger, string sound)
+    [InlineData(2f, "Eat", "eat")]
+    [InlineData(5.5f, "Toilet", "toilet")]
+    [InlineData(10f, "ChangeCloth", "changeCloth")]
+    [InlineData(8f, "Shower", "shower")]
+    public void HomeTriggerPlaysItsAnimationWithInputAndCameraLockedUntilItEnds(float x, string state, string sound)
     {
         StartNewGame();
         GoHome();
@@ -59,14 +50,13 @@ public class HomeTests : GameTest
         float lockedX = Player.transform.position.x;
         Run("hold D 30");
 
-        Assert.True(Interactive.homeAnimator.GetBool(trigger));
+        Assert.True(Plays(Interactive.homeAnimator, state));
         Assert.True(Sound(Player.GetComponent<WorldAudio>(), sound).isPlaying);
         Assert.Equal(lockedX, Player.transform.position.x, 3);
         Assert.Equal(GameCamera.State.LockingOn, Engine.gameCamera.state);
         Assert.Equal(1.8f, CamSize, 2);
 
-        HomeAnimationEnds(type);
-        Run("hold D 30");
+        Run("wait 3", "hold D 30");
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
         Assert.Equal(GameCamera.State.Idle, Engine.gameCamera.state);
         Assert.True(Player.transform.position.x > lockedX + 0.5f);
@@ -82,7 +72,7 @@ public class HomeTests : GameTest
         Run("press E");
         Assert.NotEqual("PH2", skeleton.Skin?.Name);
 
-        HomeAnimationEnds(PlayerInteractive.HomeInteractives.ChangeCloth);
+        Run("wait 2");
         Assert.Equal("PH2", skeleton.Skin.Name);
 
         Run("press E");
@@ -97,16 +87,15 @@ public class HomeTests : GameTest
         GoHome();
         Place(12.3f);
         Run("press E");
-        Assert.True(Interactive.homeAnimator.GetBool("Sleep"));
+        Assert.True(Plays(Interactive.homeAnimator, "Sleep"));
+        Run("wait 2.5");
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
 
-        HomeAnimationEnds(PlayerInteractive.HomeInteractives.Sleep, false);
-        Run("wait 0.5");
+        Run("wait 1");
         Assert.Equal(GameUI.Pages.ExecuteDisplay, GameUI.Instance.uiState);
         Assert.Contains("Execute Room", Session.Describe());
 
         Run("press Escape", "wait 0.5");
-        HomeAnimationEnds(PlayerInteractive.HomeInteractives.Sleep);
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
         Assert.False(Interactive.disableInput);
     }
@@ -124,20 +113,15 @@ public class HomeTests : GameTest
         Run("mouse -10 1", "wait 1");
         Assert.Equal(x - 0.3f, Cam.position.x, 2);
 
-        Run("mouse 10 6");
-        Input.SetKey(KeyCode.Mouse1, true);
-        Run("wait 1");
+        Run("mouse 10 6", "down Mouse1", "wait 1");
         Assert.True(Cam.position.x > x + 1.5f);
         Assert.Equal(1.75f, Cam.position.y, 2);
         Assert.Equal(3f, CamSize, 2);
-        Input.SetKey(KeyCode.Mouse1, false);
 
-        Input.SetKey(KeyCode.Q, true);
-        Run("wait 1");
+        Run("up Mouse1", "down Q", "wait 1");
         Assert.Equal(x, Cam.position.x, 2);
         Assert.Equal(1f, CamSize, 2);
-        Input.SetKey(KeyCode.Q, false);
-        Run("wait 1");
+        Run("up Q", "wait 1");
         Assert.Equal(2.4f, CamSize, 2);
     }
 
@@ -207,40 +191,24 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void Npc2ChangesThroughTheTransitionAnimation()
+    public void Npc2ChangesThroughTheTransitionAnimationAndBackToItsIdle()
     {
         StartNewGame();
         var npc2 = Find<Npc2>("Npc2");
-        var animator = npc2.transform.Find("visual").GetComponent<Animator>();
-        var state = animator.GetComponent<SkeletonAnimation>().AnimationState;
-        Enter<MecanimToAnimationHandler>(animator, "Idle");
+        var state = npc2.GetComponentInChildren<SkeletonAnimation>().AnimationState;
+        Assert.Equal("idle", state.GetCurrent(0).Animation.Name);
         Place(npc2.transform.position.x - 1);
         Run("mouse 20 1", "hold D 20", "press E");
-        Assert.True(animator.GetBool("Change"));
 
-        Enter<MecanimToAnimationHandler>(animator, "Change");
         var entry = state.GetCurrent(0);
         Assert.Equal("idle_to_change", entry.Animation.Name);
         Assert.False(entry.Loop);
         Assert.Equal("change", entry.Next.Animation.Name);
         Assert.True(entry.Next.Loop);
 
-        Exit<Npc2AnimStateChange>(animator);
-        Assert.False(npc2.usingTrigger);
-    }
-
-    [Theory]
-    [InlineData(null, "Idle", "idle")]
-    [InlineData("Change", "Idle", "idle")]
-    [InlineData("Idle", "Idle", "idle")]
-    public void StateWithoutAListedTransitionPlaysItsAnimationAtOnce(string from, string to, string animation)
-    {
-        StartNewGame();
-        var animator = Find<Npc2>("Npc2").transform.Find("visual").GetComponent<Animator>();
-        if (from != null) Enter<MecanimToAnimationHandler>(animator, from);
-        Enter<MecanimToAnimationHandler>(animator, to);
-        var entry = animator.GetComponent<SkeletonAnimation>().AnimationState.GetCurrent(0);
-        Assert.Equal(animation, entry.Animation.Name);
+        Run("wait 2");
+        entry = state.GetCurrent(0);
+        Assert.Equal("idle", entry.Animation.Name);
         Assert.True(entry.Loop);
         Assert.Null(entry.Next);
     }
@@ -255,12 +223,12 @@ public class HomeTests : GameTest
         Run("mouse 30 1", "wait 0.5");
         Assert.Equal(0f, icon.color.a);
 
-        var fadeIn = Alphas(icon, KeyCode.D, 40);
+        var fadeIn = Alphas(icon, "D", 40);
         Assert.Equal("IconDisable", icon.sprite.name);
         Assert.Contains(fadeIn, a => a is > 0f and < 1f);
         Assert.Equal(1f, fadeIn.Last());
 
-        var fadeOut = Alphas(icon, KeyCode.A, 40);
+        var fadeOut = Alphas(icon, "A", 40);
         Assert.Contains(fadeOut, a => a is > 0f and < 1f);
         Assert.Equal(0f, fadeOut.Last());
     }

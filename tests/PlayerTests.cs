@@ -26,16 +26,10 @@ public class PlayerTests : GameTest
         return save.hp;
     }
 
-    private static void Event(string name) => Player.transform.Find("CombatVisual").gameObject.SendMessage(name);
-
     /// <summary>Aims with the right mouse button held, shoots once, and lets the shot's state end.</summary>
     private static void Shoot()
     {
-        Input.SetKey(KeyCode.Mouse1, true);
-        Run("wait 0.3", "press Mouse0");
-        Input.SetKey(KeyCode.Mouse1, false);
-        Host.Step();
-        Exit<AnimStateShoot>(Animator);
+        Run("down Mouse1", "wait 0.3", "press Mouse0", "up Mouse1", "wait 0.1");
     }
 
     [Fact]
@@ -84,12 +78,10 @@ public class PlayerTests : GameTest
     public void AJumpIsAllowedForCoyoteFramesAfterLeavingALedge(int framesOff, bool jumps)
     {
         StartNewGame();
-        Place(Find<BoxCollider2D>("Ledge").bounds.max.x - 1, 5);
-        Run("mouse 50 5");
-        Input.SetKey(KeyCode.D, true);
+        Place(Find<BoxCollider2D>("Ledge").bounds.max.x - 1, 6);
+        Run("mouse 50 6", "down D");
         while (Controller.IsGrounded())
             Host.Step();
-        Input.SetKey(KeyCode.D, false);
         for (int i = 1; i < framesOff; i++)
             Host.Step();
         Run("press Space");
@@ -133,12 +125,9 @@ public class PlayerTests : GameTest
     {
         StartNewGame();
         Place(65);
-        Run("mouse 80 1.3");
-        Input.SetKey(KeyCode.Mouse1, true);
-        Run("wait 0.3");
+        Run("mouse 80 1.3", "down Mouse1", "wait 0.3");
         Assert.Equal("AimingCrosshair", Find<Image>("Crosshair").sprite.name);
-        Input.SetKey(KeyCode.Mouse0, true);
-        Host.Step();
+        Run("down Mouse0");
         Assert.Single(Object.FindObjectsOfType<Bullet>());
         Assert.Single(Object.FindObjectsOfType<BulletTracer>());
         Assert.Equal(0.7f, Find<M1>("M1").GetHpPercent(), 3);
@@ -154,12 +143,8 @@ public class PlayerTests : GameTest
         StartNewGame();
         Run("mouse 10 1.3");
         if (rifle)
-        {
             Run("hold D 50", "press E", "wait 0.5");
-            Exit<AnimStateSwitchWeapon>(Animator);
-        }
-        Input.SetKey(KeyCode.Mouse1, true);
-        Run("wait 0.3", "hold Mouse0 120");
+        Run("down Mouse1", "wait 0.3", "hold Mouse0 120");
         Assert.Equal(clipLeft, Text("ClipBullets"));
     }
 
@@ -186,9 +171,8 @@ public class PlayerTests : GameTest
             Shoot();
         Assert.Equal("0", Text("ClipBullets"));
         Shoot();
-        Assert.True(Animator.GetBool("Reloading"));
-        Event("Reload0");
-        Exit<AnimStateReload>(Animator);
+        Assert.True(Plays(Animator, "Reload"));
+        Run("wait 1");
         Assert.Equal("12", Text("ClipBullets"));
         Assert.Equal("168", Text("LeftBullets"));
     }
@@ -203,7 +187,7 @@ public class PlayerTests : GameTest
         Inventory.gunClipBulletCountDictionary[(GunSO)Item(ItemUniqueType.Gun_Pistol)] = clip;
         Inventory.bulletCountDictionary[(BulletSO)Item(ItemUniqueType.Bullet_Pistol)] = bullets;
         Run("press R");
-        Assert.Equal(reloads, Animator.GetBool("Reloading"));
+        Assert.Equal(reloads, Plays(Animator, "Reload"));
     }
 
     [Fact]
@@ -212,25 +196,17 @@ public class PlayerTests : GameTest
         StartNewGame();
         Run("mouse 10 1.3");
         Shoot();
-        Run("press R");
-        Event("Reload0");
-        Exit<AnimStateReload>(Animator);
+        Run("press R", "wait 1");
         Assert.Equal("12", Text("ClipBullets"));
         Assert.Equal("179", Text("LeftBullets"));
 
-        Run("hold D 50", "press E", "wait 0.5");
-        Exit<AnimStateSwitchWeapon>(Animator);
-        Run("press Alpha1", "wait 0.5");
-        Exit<AnimStateSwitchWeapon>(Animator);
-        Run("wait 0.5");
+        Run("hold D 50", "press E", "wait 0.5", "press Alpha1", "wait 1");
         Assert.Equal(ItemUniqueType.Gun_Pistol, Interactive.selectedGun.uniqueType);
         Assert.Equal(20f, ((RectTransform)Find<CanvasGroup>("SecondaryMark").transform).anchoredPosition.y, 0.01f);
         Assert.Equal(0f, ((RectTransform)Find<CanvasGroup>("MainMark").transform).anchoredPosition.y, 0.01f);
 
         Place(10, 8);
-        Run("wait 2", "press F");
-        Event("Injection");
-        Exit<AnimStateInjection>(Animator);
+        Run("wait 2", "press F", "wait 1");
         Assert.Equal(7f, Hp(), 1);
         Assert.Equal("2", Text("Medicines"));
 
@@ -240,14 +216,13 @@ public class PlayerTests : GameTest
         Run("press T", "wait 0.3");
         Assert.False(flashlight.gameObject.activeSelf);
 
-        Input.SetKey(KeyCode.Q, true);
-        Run("wait 1");
+        Run("down Q", "wait 1");
         Assert.Equal(1f, Camera.main.orthographicSize, 0.01f);
         Assert.Equal(Player.transform.position.x, Camera.main.transform.position.x, 0.1f);
     }
 
     [Fact]
-    public void TheKnifeHitsEachMonsterInItsAreaOnceAndCostsEnergy()
+    public void TheKnifeHitsAndInjuresEachMonsterInItsAreaOnceASwingAndCostsEnergy()
     {
         StartNewGame();
         var m1 = Find<M1>("M1");
@@ -255,11 +230,15 @@ public class PlayerTests : GameTest
         m2.transform.position = new Vector3(70.3f, 0);
         Place(69);
         Run("mouse 80 1", "press Mouse0");
-        Event("CloseCombat");
-        Event("CloseCombat");
+        Assert.Equal(0.75f, Player.energy, 0.01f);
+        Run("wait 0.3");
         Assert.Equal(0.7f, m1.GetHpPercent(), 3);
         Assert.Equal(0.7f, m2.GetHpPercent(), 3);
-        Assert.Equal(0.75f, Player.energy, 0.01f);
+        Assert.True(Plays(AnimatorOf(m1), "Injured"));
+
+        Run("wait 0.3", "press Mouse0", "wait 0.6");
+        Assert.Equal(0.4f, m1.GetHpPercent(), 3);
+        Assert.Equal(0.4f, m2.GetHpPercent(), 3);
     }
 
     [Fact]
@@ -289,11 +268,7 @@ public class PlayerTests : GameTest
     {
         StartNewGame();
         for (int i = 0; i < 3; i++)
-        {
-            Run("press F");
-            Event("Injection");
-            Exit<AnimStateInjection>(Animator);
-        }
+            Run("press F", "wait 1");
         Assert.Equal("0", Text("Medicines"));
         Player.bodyFluidIncreaseToFullTime = 2;
         float start = Player.bodyFluid;
@@ -339,8 +314,7 @@ public class PlayerTests : GameTest
         StartNewGame();
         Run("mouse 10 1.3");
         Shoot();
-        Run("hold D 50", "press E");
-        Exit<AnimStateSwitchWeapon>(Animator);
+        Run("hold D 50", "press E", "wait 0.5");
         Shoot();
         Place(5);
         Run("press E");

@@ -13,9 +13,7 @@ public class UITests : GameTest
     [Fact]
     public void PcTalksInTheChosenLanguageThenWaitsASecond()
     {
-        Run("wait 8", "click Option", "wait 0.5");
-        Find<TMP_Dropdown>("Language").value = (int)Language.Japanese;
-        Run("click OptionBack", "wait 0.5");
+        Run("wait 8", "click Option", "wait 0.5", $"set Language {(int)Language.Japanese}", "click OptionBack", "wait 0.5");
         StartNewGame();
         Place(7);
 
@@ -46,19 +44,17 @@ public class UITests : GameTest
         Run("press E", "wait 3.5");
         Assert.Equal("Take it.", Shown("DialogText"));
         Run("press Mouse0");
-        Assert.True(npc1.GetComponentInChildren<Animator>().GetBool("Brain"));
+        Assert.True(Plays(AnimatorOf(npc1), "Brain"));
         Assert.False(npc1.transform.Find("BehindWall").gameObject.activeSelf);
 
-        Run("wait 1");
-        Exit<Npc1AnimStateBrain>(npc1.GetComponentInChildren<Animator>());
-        Run("wait 0.5");
+        Run("wait 2.5");
         Assert.Equal(GameUI.Pages.ItemDisplay, GameUI.Instance.uiState);
         Assert.Equal("Brain", Shown("ItemName"));
         Assert.Contains(Player.GetComponent<Inventory>().valuablesList, v => v.uniqueType == ItemUniqueType.Npc1_Brain);
 
         ContinueGame();
         npc1 = Find<Npc1>("Npc1");
-        Assert.True(npc1.GetComponentInChildren<Animator>().GetBool("Dead"));
+        Assert.True(Plays(AnimatorOf(npc1), "Dead"));
         Place(9);
         Run("press E", "wait 3.5");
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
@@ -88,17 +84,16 @@ public class UITests : GameTest
     {
         StartNewGame();
         var npc2 = Find<Npc2>("Npc2");
-        var animator = npc2.GetComponentInChildren<Animator>();
+        var animator = AnimatorOf(npc2);
         Place(11);
-        Run("press E");
-        Assert.True(animator.GetBool("Change"));
-        animator.ResetTrigger("Change");
-        Run("press E");
-        Assert.False(animator.GetBool("Change"));
+        Run("press E", "press E");
+        Assert.True(Plays(animator, "Change"));
+        Run("wait 2");
+        Assert.True(Plays(animator, "Idle"));
+        Assert.False(npc2.usingTrigger);
 
-        Exit<Npc2AnimStateChange>(animator);
         Run("press E");
-        Assert.True(animator.GetBool("Change"));
+        Assert.True(Plays(animator, "Change"));
     }
 
     [Fact]

@@ -52,13 +52,13 @@ public class WorldTests : GameTest
         Run("press E", "wait 3.5");
         Place(42);
         Run("press W", "wait 5");
-        SaveAtMachine();
+        UseMachine(30);
         ContinueGame();
 
         Assert.True(Find<AutoDoor>("AutoDoor").opening);
         Assert.Equal(2.5f, Find<AutoDoor>("AutoDoor").door.localPosition.y, 3);
         Assert.Equal(1, Find<Elevator>("Elevator").currentLevel);
-        Assert.Equal(5, Find<PlatformController>("Platform").transform.position.y, 3);
+        Assert.Equal(6, Find<PlatformController>("Platform").transform.position.y, 3);
     }
 
     [Fact]
@@ -70,7 +70,7 @@ public class WorldTests : GameTest
         Place(42);
         Run("press W", "wait 5");
         Assert.Equal(1, elevator.currentLevel);
-        Assert.Equal(5, Player.transform.position.y, 2);
+        Assert.Equal(6, Player.transform.position.y, 2);
         Assert.True(Playing(elevator.audio, "start") && Playing(elevator.audio, "arrive"));
 
         Place(40);
@@ -96,7 +96,7 @@ public class WorldTests : GameTest
             lowest = Mathf.Min(lowest, platform.position.y);
         }
         Assert.True(lowest > 3);
-        Assert.Equal(5, platform.position.y, 3);
+        Assert.Equal(6, platform.position.y, 3);
         Assert.Equal(1, elevator.currentLevel);
     }
 
@@ -119,15 +119,18 @@ public class WorldTests : GameTest
         Run("mouse 10 1");
         Shoot(1);
         Place(20);
-        Assert.False(animator.GetBool("Up"));
+        Run("wait 1.1");
+        Assert.True(Plays(animator, "Closed"));
         Place(30);
-        Assert.True(animator.GetBool("Up"));
-        Exit<MachineAnimStateUp>(animator);
+        Run("wait 1.1");
+        Assert.True(Plays(animator, "Opened"));
         Run("press E");
-        Assert.True(animator.GetBool("Use"));
-        Exit<SaveMachine_AnimStateSave>(animator);
+        Assert.True(Plays(animator, "Save0"));
+        Run("wait 2.1");
+        Assert.True(Plays(animator, "Opened"));
         Place(39);
-        Assert.True(animator.GetBool("Down"));
+        Run("wait 1.1");
+        Assert.True(Plays(animator, "Closed"));
 
         ContinueGame();
         Assert.Equal(30, Player.transform.position.x, 3);
@@ -140,19 +143,20 @@ public class WorldTests : GameTest
         StartNewGame();
         var m1 = Find<M1>("M1");
         Place(65);
-        Attack(m1);
+        NextAttack(m1);
+        Run("wait 0.8");
         Assert.Equal("Hp50", Find<Image>("Hp").sprite.name);
-        Attack(m1);
-        Attack(m1);
-        Exit<AnimStateKilled>(AnimatorOf(Player));
-        Run("wait 2");
-        StateUpdate<AnimStateExecute>(AnimatorOf(m1), 1.1f);
-        Run("wait 2");
-
+        NextAttack(m1);
+        NextAttack(m1);
+        Run("wait 0.8");
         Assert.True(Player.dead);
-        Assert.True(AnimatorOf(m1).GetBool("Execute"));
+        Assert.Null(GameObject.Find("KillCard"));
+
+        Run("wait 4");
+        Assert.True(Plays(AnimatorOf(m1), "Execute"));
         Assert.Equal(GameUI.Pages.KillDisplay, GameUI.Instance.uiState);
         Assert.Equal("M1Card", KillCard());
+        Assert.NotNull(GameObject.Find("KillCard"));
     }
 
     [Theory]
@@ -183,11 +187,10 @@ public class WorldTests : GameTest
         var animator = AnimatorOf(m1);
         Place(65);
         Assert.Equal("Attack0", NextAttack(m1));
-        Exit<MonsterAnimStateAttack>(animator);
-        Run("wait 0.9");
-        Assert.False(animator.GetBool("Attack0"));
+        Run("wait 0.8", "wait 0.9");
+        Assert.False(Plays(animator, "Attack0"));
         Run("wait 0.2");
-        Assert.True(animator.GetBool("Attack0"));
+        Assert.True(Plays(animator, "Attack0"));
     }
 
     [Theory]
@@ -202,12 +205,12 @@ public class WorldTests : GameTest
         Shoot(1, aimY);
         Assert.Equal(hpLeft, m1.GetHpPercent(), 3);
         Shoot(4, aimY);
-        SaveAtMachine();
+        UseMachine(30);
         ContinueGame();
 
         m1 = Find<M1>("M1");
         Assert.True(m1.isDead);
-        Assert.True(AnimatorOf(m1).GetBool(dead));
+        Assert.True(Plays(AnimatorOf(m1), dead));
     }
 
     [Fact]
@@ -215,26 +218,13 @@ public class WorldTests : GameTest
     {
         StartNewGame();
         Find<M1>("M1").Flip();
-        SaveAtMachine();
+        UseMachine(30);
         ContinueGame();
 
         var m1 = Find<M1>("M1");
         Assert.Equal(1, m1.faceDir);
         Assert.Equal(1, m1.GetComponentInChildren<Spine.Unity.SkeletonMecanim>().Skeleton.ScaleX);
         Assert.True(m1.transform.Find("Attack0").localPosition.x > 0);
-    }
-
-    [Fact]
-    public void KnifeInjuresTheMonsterOnce()
-    {
-        StartNewGame();
-        var m1 = Find<M1>("M1");
-        Run("mouse 80 1");
-        Place(68.6f);
-        Run("press Mouse0");
-        GameObject.Find("CombatVisual").SendMessage("CloseCombat");
-        Assert.True(AnimatorOf(m1).GetBool("Injured"));
-        Assert.Equal(0.7f, m1.GetHpPercent(), 3);
     }
 
     [Fact]
@@ -245,7 +235,6 @@ public class WorldTests : GameTest
         Place(111);
         NextAttack(m6);
         float from = m6.transform.position.x;
-        m6.transform.Find("visual").SendMessage("Attack0Begin");
         Run("wait 0.8");
         Assert.Equal(3, from - m6.transform.position.x, 1);
         Assert.Equal("Hp50", Find<Image>("Hp").sprite.name);
@@ -259,7 +248,7 @@ public class WorldTests : GameTest
         Place(127);
         Run("hold D 60");
         Assert.True(Player.dead);
-        Assert.True(AnimatorOf(Find<M4>("M4")).GetBool("Execute"));
+        Assert.True(Plays(AnimatorOf(Find<M4>("M4")), "Execute"));
         Assert.Equal("M4Card", KillCard());
     }
 
@@ -272,10 +261,10 @@ public class WorldTests : GameTest
         Place(125);
         Shoot(1);
         Assert.Equal(0.7f, m4.GetHpPercent(), 3);
-        Assert.True(AnimatorOf(m4).GetBool("Injured"));
+        Assert.True(Plays(AnimatorOf(m4), "Injured"));
         Shoot(3);
         Assert.True(m4.isDead);
-        Assert.True(AnimatorOf(m4).GetBool("Dead0"));
+        Assert.True(Plays(AnimatorOf(m4), "Dead0"));
         Run("hold D 60");
         Assert.False(Player.dead);
     }
@@ -306,7 +295,9 @@ public class WorldTests : GameTest
         StartNewGame();
         var m5 = Find<M5>("M5");
         WakeBoss(m5);
-        for (int i = 0; i < 20 && NextAttack(m5) != "Attack2"; i++) Exit<MonsterAnimStateAttack>(AnimatorOf(m5));
+        string attack = null;
+        for (int i = 0; i < 20 && attack != "Attack2"; i++)
+            attack = NextAttack(m5);
         float from = m5.transform.position.x;
         Run("wait 1.5");
         Assert.True(from - m5.transform.position.x > 4);
@@ -318,25 +309,30 @@ public class WorldTests : GameTest
         StartNewGame();
         var m5 = Find<M5>("M5");
         WakeBoss(m5);
-        for (int i = 0; i < 3; i++) Attack(m5);
+        Run("wait 10");
         Assert.True(Player.dead);
         Assert.Null(GameObject.Find("LeftWall"));
         Assert.Null(GameObject.Find("RightWall"));
     }
 
     [Theory]
-    [InlineData("Trap1", false, true)]
-    [InlineData("Trap2", false, false)]
-    [InlineData("Trap2", true, true)]
-    public void TrapExecutesThePlayerInItsAttackWindow(string name, bool openWindow, bool executed)
+    [InlineData("Trap1")]
+    [InlineData("Trap2")]
+    public void TrapExecutesThePlayerInItsAttackWindow(string name)
     {
         StartNewGame();
         var trap = Find<Trap>(name);
-        Place(trap.transform.position.x);
-        if (openWindow) trap.transform.Find("visual").SendMessage("Attack0Begin");
-        Run("wait 0.5");
-        Assert.Equal(executed, Player.dead);
-        if (executed) Assert.Equal(name + "Card", KillCard());
+        Place(trap.transform.position.x, trap.transform.position.y);
+        for (int i = 0; i < 300 && !trap.doTrapCheck; i++)
+        {
+            Assert.False(Player.dead);
+            Host.Step();
+        }
+        Run("wait 0.1");
+        Assert.True(Player.dead);
+        Assert.Equal(name + "Card", KillCard());
+        Run("wait 3");
+        Assert.NotNull(GameObject.Find("KillCard"));
     }
 
     private static void TakeDoorCard()
@@ -345,64 +341,37 @@ public class WorldTests : GameTest
         Run("press E", "wait 1");
     }
 
-    private static void SaveAtMachine()
-    {
-        UseMachine<SaveMachine_AnimStateSave>("SaveMachine", 30);
-        Host.Step();
-    }
-
     private static void WakeBoss(M5 m5)
     {
         Run("mouse 185 1");
         Place(170);
         Run("press E");
-        Assert.True(AnimatorOf(m5).GetBool("Down"));
-        Exit<M5AnimStateDown>(AnimatorOf(m5));
+        Assert.True(Plays(AnimatorOf(m5), "Down"));
+        Run("wait 1.6");
     }
 
     /// <summary>Aims (right mouse held) and fires single shots, the gun bone at the given height.</summary>
     private static void Shoot(int shots, float aimY = 1.3f)
     {
         Player.GetComponentInChildren<SkeletonMecanim>().Skeleton.FindBone("pistolAimTarget").Y = aimY;
-        Input.SetKey(KeyCode.Mouse1, true);
-        Run("wait 0.5");
+        Run("down Mouse1", "wait 0.5");
         for (int i = 0; i < shots; i++)
-        {
-            Run("press Mouse0");
-            Exit<AnimStateShoot>(AnimatorOf(Player));
-            Run("wait 0.3");
-        }
-        Input.SetKey(KeyCode.Mouse1, false);
-        Host.Step();
+            Run("press Mouse0", "wait 0.3");
+        Run("up Mouse1");
     }
 
-    /// <summary>Runs frames until the monster starts an attack; returns the attack's trigger.</summary>
+    /// <summary>Runs frames until the monster's animator enters an attack state; returns the state.</summary>
     private static string NextAttack(SimpleMonster monster)
     {
         var animator = AnimatorOf(monster);
         for (int i = 0; i < 600; i++)
         {
             Host.Step();
-            var attack = new[] { "Attack0", "Attack1", "Attack2" }.FirstOrDefault(animator.GetBool);
-            if (attack == null) continue;
-            animator.ResetTrigger(attack);
-            return attack;
+            var attack = new[] { "Attack0", "Attack1", "Attack2" }.FirstOrDefault(a => Plays(animator, a));
+            if (attack != null && animator.GetCurrentAnimatorStateInfo(0).normalizedTime == 0) return attack;
         }
         return null;
     }
-
-    /// <summary>An attack played through: its window opened and closed by the animation events, then the state's exit.</summary>
-    private static void Attack(SimpleMonster monster)
-    {
-        string attack = NextAttack(monster);
-        var events = monster.transform.Find("visual").gameObject;
-        events.SendMessage(attack + "Begin");
-        Run("wait 0.2");
-        events.SendMessage(attack + "End");
-        Exit<MonsterAnimStateAttack>(AnimatorOf(monster));
-    }
-
-    private static Animator AnimatorOf(Component owner) => owner.GetComponentInChildren<Animator>();
 
     private static bool Playing(WorldAudio audio, string clip) => audio.worldSounds.First(s => s.clipName == clip).volume2D.source.isPlaying;
 

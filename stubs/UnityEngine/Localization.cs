@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 
 namespace UnityEngine.Localization
@@ -68,21 +70,59 @@ namespace UnityEngine.Localization.Settings
     {
         public static LocalesProvider AvailableLocales { get; } = new LocalesProvider();
         public static LocalizedStringDatabase StringDatabase { get; } = new LocalizedStringDatabase();
-        public static Locale SelectedLocale { get; set; } = AvailableLocales.Locales[0];
+        public static event Action<Locale> SelectedLocaleChanged;
+        private static Locale selectedLocale = AvailableLocales.Locales[0];
 
-        internal static void Reset() => SelectedLocale = AvailableLocales.Locales[0];
+        public static Locale SelectedLocale
+        {
+            get => selectedLocale;
+            set
+            {
+                if (selectedLocale == value) return;
+                selectedLocale = value;
+                SelectedLocaleChanged?.Invoke(value);
+            }
+        }
+
+        internal static void Reset() => selectedLocale = AvailableLocales.Locales[0];
     }
 }
 
 namespace UnityEngine.Localization.Components
 {
+    /// <summary>Raises OnUpdateString with its entry in the selected locale: when enabled, set, or the locale changes.</summary>
     public class LocalizeStringEvent : MonoBehaviour
     {
         public string tableReference;
         public string entryReference;
+        public UnityEvent<string> OnUpdateString = new UnityEvent<string>();
 
-        public void SetTable(string tableName) => tableReference = tableName;
+        private void OnEnable()
+        {
+            LocalizationSettings.SelectedLocaleChanged += OnLocaleChanged;
+            RefreshString();
+        }
 
-        public void SetEntry(string entryName) => entryReference = entryName;
+        private void OnDisable() => LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
+
+        private void OnLocaleChanged(Locale locale) => RefreshString();
+
+        public void SetTable(string tableName)
+        {
+            tableReference = tableName;
+            RefreshString();
+        }
+
+        public void SetEntry(string entryName)
+        {
+            entryReference = entryName;
+            RefreshString();
+        }
+
+        private void RefreshString()
+        {
+            if (!live || string.IsNullOrEmpty(tableReference) || string.IsNullOrEmpty(entryReference)) return;
+            OnUpdateString.Invoke(LocalizationSettings.StringDatabase.GetTable(tableReference).GetEntry(entryReference).GetLocalizedString());
+        }
     }
 }

@@ -190,9 +190,11 @@ namespace UnityEngine
             Send(pair.b, pair.a, message);
         }
 
+        /// <summary>An exit also reaches an object whose collider was disabled or destroyed, as Unity's
+        /// Physics2D.callbacksOnDisable (on by default) has it.</summary>
         private static void Send(Collider2D receiver, Collider2D other, string message)
         {
-            if (receiver.destroyed || !receiver.gameObject.activeInHierarchy) return;
+            if (message == "OnTriggerEnter2D" && (receiver.destroyed || !receiver.gameObject.activeInHierarchy)) return;
             foreach (var mb in receiver.gameObject.components.OfType<MonoBehaviour>().ToList())
                 Host.Send(mb, message, other);
         }
