@@ -264,6 +264,7 @@ public static class Scenes
         combat.AddComponent<CombatAnimationEvents>().Set("playerInteractive", interactive).Set("audio", audio);
         foreach (var bone in new[] { "pistolAimTarget", "rifleAimTarget", "mgAimTarget", "mp5AimTarget", "bulletFall", "aimBase" })
             combatSM.Skeleton.FindBone(bone).SetLocalPosition(new Vector2(bone == "aimBase" ? 0.2f : 0.5f, 1.3f));
+        combatSM.Skeleton.AddIkConstraint(new Spine.IkConstraint(combatSM.Skeleton.FindBone("aimBase"), combatSM.Skeleton.FindBone("aimTarget")));
         var home = Obj("HomeVisual", 0, 0, obj.transform);
         home.SetActive(false);
         var homeAnimator = Animated(home, HomeController());
@@ -384,6 +385,10 @@ public static class Scenes
     {
         Ground("Ground0", -10, 100);
         Wall("WestWall", -10);
+        Box(Obj("RampLedge", -7.5f, 2, null, TerrainLayer), 5, 2, 0, -1);
+        var ramp = Obj("Ramp", -5, 2, null, TerrainLayer); // from the ledge's edge down to the ground, 30 degrees
+        ramp.transform.eulerAngles = new Vector3(0, 0, -30);
+        Box(ramp, 4.5f, 0.5f, 2.25f, -0.25f);
         var items = Saves.Instance;
 
         var rifle = Trigger<WorldItem>("Rifle", 3, 0, TriggerType.Item);
@@ -480,7 +485,9 @@ public static class Scenes
         Monster<M3>("M3", 100, MonsterType.M3, MonsterState.Idle);
         Monster<M6>("M6", 115, MonsterType.M6, MonsterState.Idle).Set("bodyBoneName", "body").Set("attackBoneName", "attack");
         var m4 = Monster<M4>("M4", 130, MonsterType.M4, MonsterState.Idle);
-        m4.Set("checkCollider", Box(m4.gameObject, 0.8f, 1.8f, 0, 0.9f, true));
+        var m4Check = m4.GetComponent<BoxCollider2D>();
+        m4Check.isTrigger = true; // its own box is its check, so a dead M4 loaded from a save checks nothing
+        m4.Set("checkCollider", m4Check);
         m4.gameObject.layer = 0; // it never moves: its body does not block the corridor once it is dead
         var trap2 = Trap<Trap2>("Trap2", 150).Set("hitBoneName", "hit");
         trap2.skeletonMecanim.gameObject.AddComponent<TrapAnimationEvents>().Set("trap", trap2).Set("audio", trap2.GetComponent<WorldAudio>());
@@ -491,8 +498,8 @@ public static class Scenes
         bossArea.boxCollider = Box(bossArea.gameObject, 25, 8, 0, 4, true);
         bossArea.focusInfo = new CameraFocusInfo { zoomSize = 4, levelHeight = 1.5f };
         var m5 = Monster<M5>("M5", 180, MonsterType.M5, MonsterState.Sleep, 3);
-        m5.leftCollider = Obj("M5Left", -1, 0, m5.transform);
-        m5.rightCollider = Obj("M5Right", 1, 0, m5.transform);
+        m5.leftCollider = leftWall;
+        m5.rightCollider = rightWall;
         m5.monsterSetting.maxHp = 30;
         Trigger<Terminal>("Terminal", 170, 0, TriggerType.Terminal).Set("m5", m5).Set("leftWall", leftWall)
             .Set("rightWall", rightWall).Set("bossArea", bossArea);
@@ -602,8 +609,10 @@ public static class Scenes
         Trigger<ShowerTrigger>("Shower", 8, 0, TriggerType.Item);
         Trigger<SleepTrigger>("Sleep", 12.3f, 0, TriggerType.Item);
         var rain = Obj("Rain", 20, 0);
-        rain.AddComponent<HomeRainAudio>().Set("minBound", new Vector2(-12, 12)).Set("maxBound", new Vector2(-2, 2))
-            .source = rain.AddComponent<AudioSource>();
+        var rainSource = rain.AddComponent<AudioSource>();
+        rainSource.clip = Clip("rain");
+        rainSource.loop = true;
+        rain.AddComponent<HomeRainAudio>().Set("minBound", new Vector2(-12, 12)).Set("maxBound", new Vector2(-2, 2)).source = rainSource;
     }
 
     private static void Ground(string name, float from, float to) => Box(Obj(name, (from + to) / 2, 0, null, TerrainLayer), to - from, 1, 0, -0.5f);

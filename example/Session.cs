@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The engine's part: loads the Engine scene, turns the player's keyboard and mouse lines into input and
-/// frames, and tells as text what the screen shows.
+/// frames, and tells as text what the screen shows and which loops (music, rain) are heard.
 /// </summary>
 public static class Session
 {
@@ -84,7 +84,8 @@ public static class Session
             line += $" | player {Engine.player.transform.position}";
         var texts = UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.text != "" && Visible(t.transform)).Select(t => $"\"{t.text}\"");
         var buttons = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is IPointerClickHandler && Visible(b.transform)).Select(b => b.name).Distinct();
-        return line + "\n  texts: " + string.Join(" ", texts) + "\n  buttons: " + string.Join(" ", buttons);
+        var loops = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.loop).Select(a => $"{a.clip?.name} {a.volume:0.##}");
+        return line + "\n  texts: " + string.Join(" ", texts) + "\n  buttons: " + string.Join(" ", buttons) + "\n  loops: " + string.Join(", ", loops);
     }
 
     private static bool Visible(Transform transform)

@@ -29,6 +29,7 @@ public class FlowTests : GameTest
     {
         Run("click Start");
         Assert.Equal(GameUI.Pages.None, GameUI.Instance.uiState);
+        Assert.False(Playing("mainMenuBGM"));
 
         Run("wait 8");
         Assert.True(Playing("mainMenuBGM"));

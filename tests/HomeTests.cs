@@ -178,11 +178,12 @@ public class HomeTests : GameTest
     }
 
     [Fact]
-    public void HomeRainIsFullWithinTwoMetresAndSilentPastTwelveOnEitherSide()
+    public void HomeRainPlaysFullWithinTwoMetresAndSilentPastTwelveOnEitherSide()
     {
         StartNewGame();
         GoHome();
         var rain = Find<HomeRainAudio>().source;
+        Assert.True(rain.isPlaying);
         foreach (var (x, volume) in new[] { (19f, 1f), (13f, 0.5f), (6f, 0f), (27f, 0.5f), (22f, 1f) })
         {
             Place(x);

@@ -60,6 +60,27 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void TheRampCarriesThePlayerUpAlongItsSlopeAndDownItWithoutLeavingIt()
+    {
+        StartNewGame();
+        Run("mouse -10 1", "hold A 60", "wait 0.5");
+        var position = Player.transform.position;
+        Assert.True(position.x > -2.9f);
+        // his front foot meets the 30 degree ramp at x -1.24
+        Assert.Equal((-1.24f - position.x) * Mathf.Tan(30 * Mathf.Deg2Rad), position.y, 0.02f);
+        Run("wait 1");
+        Assert.Equal(position.y, Player.transform.position.y, 0.001f);
+
+        var console = System.Console.Out;
+        var log = new StringWriter();
+        System.Console.SetOut(log);
+        Run("mouse 10 1", "hold D 60");
+        System.Console.SetOut(console);
+        Assert.DoesNotContain("Gap", log.ToString());
+        Assert.Equal(0f, Player.transform.position.y, 0.001f);
+    }
+
+    [Fact]
     public void ARollIsRefusedAtNoEnergyUntilItComesBack()
     {
         StartNewGame();
@@ -146,6 +167,18 @@ public class PlayerTests : GameTest
             Run("hold D 50", "press E", "wait 0.5");
         Run("down Mouse1", "wait 0.3", "hold Mouse0 120");
         Assert.Equal(clipLeft, Text("ClipBullets"));
+    }
+
+    [Fact]
+    public void AShotFacingLeftGoesDownToWhereTheMouseAims()
+    {
+        StartNewGame();
+        Place(10);
+        Run("mouse 0 1.3", "down Mouse1", "wait 0.3", "mouse 6 0", "down Mouse0");
+        var tracer = Find<BulletTracer>().transform;
+        Run("wait 0.2");
+        Assert.Equal(0f, tracer.position.y, 0.05f);
+        Assert.InRange(tracer.position.x, 5f, 7f);
     }
 
     [Fact]

@@ -116,8 +116,7 @@ public class WorldTests : GameTest
     {
         StartNewGame();
         var animator = AnimatorOf(Find<SaveMachine>("SaveMachine"));
-        Run("mouse 10 1");
-        Shoot(1);
+        Shoot(1, 10, 1);
         Place(20);
         Run("wait 1.1");
         Assert.True(Plays(animator, "Closed"));
@@ -202,9 +201,9 @@ public class WorldTests : GameTest
         var m1 = Find<M1>("M1");
         Run("mouse 80 1");
         Place(63);
-        Shoot(1, aimY);
+        Shoot(1, 70, aimY);
         Assert.Equal(hpLeft, m1.GetHpPercent(), 3);
-        Shoot(4, aimY);
+        Shoot(4, 70, aimY);
         UseMachine(30);
         ContinueGame();
 
@@ -253,19 +252,28 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void M4TakesShotsAndDiesHarmless()
+    public void M4TakesShotsAndDiesHarmlessAndStaysDeadAfterALoad()
     {
         StartNewGame();
         var m4 = Find<M4>("M4");
         Run("mouse 140 1");
         Place(125);
-        Shoot(1);
+        Shoot(1, 130, 1);
         Assert.Equal(0.7f, m4.GetHpPercent(), 3);
         Assert.True(Plays(AnimatorOf(m4), "Injured"));
-        Shoot(3);
+        Shoot(3, 130, 1);
         Assert.True(m4.isDead);
         Assert.True(Plays(AnimatorOf(m4), "Dead0"));
+        Place(127);
         Run("hold D 60");
+        Assert.False(Player.dead);
+        UseMachine(30);
+        ContinueGame();
+
+        m4 = Find<M4>("M4");
+        Assert.True(m4.isDead);
+        Place(127);
+        Run("mouse 140 1", "hold D 60");
         Assert.False(Player.dead);
     }
 
@@ -282,11 +290,15 @@ public class WorldTests : GameTest
         Assert.NotNull(GameObject.Find("BossHp"));
         Assert.True(m5.transform.position.x < 180);
 
-        Shoot(5, 1.6f);
+        Run("down Mouse1", "wait 0.5");
+        for (int i = 0; i < 5; i++)
+            Run($"mouse {m5.transform.position.x} 1.6", "press Mouse0", "wait 0.3");
+        Run("up Mouse1");
         Run("wait 4");
         Assert.True(m5.isDead);
         Assert.Null(GameObject.Find("BossHp"));
-        Assert.False(m5.leftCollider.activeSelf || m5.rightCollider.activeSelf);
+        Assert.Null(GameObject.Find("LeftWall"));
+        Assert.Null(GameObject.Find("RightWall"));
     }
 
     [Fact]
@@ -350,11 +362,10 @@ public class WorldTests : GameTest
         Run("wait 1.6");
     }
 
-    /// <summary>Aims (right mouse held) and fires single shots, the gun bone at the given height.</summary>
-    private static void Shoot(int shots, float aimY = 1.3f)
+    /// <summary>Aims (right mouse held) at a point and fires single shots.</summary>
+    private static void Shoot(int shots, float x, float y)
     {
-        Player.GetComponentInChildren<SkeletonMecanim>().Skeleton.FindBone("pistolAimTarget").Y = aimY;
-        Run("down Mouse1", "wait 0.5");
+        Run("down Mouse1", "wait 0.5", $"mouse {x} {y}");
         for (int i = 0; i < shots; i++)
             Run("press Mouse0", "wait 0.3");
         Run("up Mouse1");

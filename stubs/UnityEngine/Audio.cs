@@ -1,5 +1,6 @@
 // A stand-in for Unity's audio (AudioSource, AudioClip, AudioMixer, AudioMixerGroup); not Unity.
-// Nothing is heard: a source keeps its settings and whether it is playing.
+// Nothing is heard: a source keeps its settings and whether it is playing; one that wakes with
+// playOnAwake set and a clip plays it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,6 +17,14 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot { get; private set; }
+        private bool awoken;
+
+        internal void Wake()
+        {
+            if (awoken) return;
+            awoken = true;
+            if (playOnAwake && clip != null) Play();
+        }
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;

@@ -1,5 +1,6 @@
-// A stand-in for Unity's 2D physics on axis-aligned boxes; not Unity. Raycasts, overlaps and touching are
-// answered from the boxes as they stand; trigger enter and exit are sent once a frame.
+// A stand-in for Unity's 2D physics on boxes; not Unity. Raycasts, overlaps and touching are answered from
+// the boxes as they stand; trigger enter and exit are sent once a frame. For raycasts a box turns with its
+// transform's z rotation, so a turned terrain box is a slope; overlaps and triggers take every box unturned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -106,7 +107,7 @@ namespace UnityEngine
             foreach (var c in colliders)
             {
                 if (!c.Simulated || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (Cast(c.bounds, origin, dir, distance, out float t, out Vector2 normal))
+                if (Cast(c, origin, dir, distance, out float t, out Vector2 normal))
                     hits.Add(new RaycastHit2D { collider = c, distance = t, point = origin + dir * t, normal = normal });
             }
             return hits.OrderBy(h => h.distance).ToArray();
@@ -123,6 +124,19 @@ namespace UnityEngine
                 if (dx * dx + dy * dy <= radius * radius) return c;
             }
             return null;
+        }
+
+        // The ray is cast in the box's own axes, about its transform, and the normal of the face it hits turned back.
+        private static bool Cast(Collider2D c, Vector2 origin, Vector2 dir, float maxDistance, out float t, out Vector2 normal)
+        {
+            var turn = Quaternion.Euler(0, 0, c.transform.eulerAngles.z);
+            var back = Quaternion.Inverse(turn);
+            Vector3 pivot = c.transform.position;
+            Bounds b = c.bounds;
+            var box = new Bounds(pivot + turn * (b.center - pivot), b.size);
+            bool hit = Cast(box, box.center + back * ((Vector3)origin - box.center), back * dir, maxDistance, out t, out normal);
+            normal = turn * normal;
+            return hit;
         }
 
         // Slab test of a ray against a box; a ray that starts inside hits at distance 0.

@@ -1,6 +1,6 @@
 // A stand-in for the Spine runtime and spine-unity that the Unity scripts use; not Unity and not Spine.
-// A skeleton has no exported data here: FindBone gives a bone of that name at the skeleton's origin, and an
-// animation state keeps its queue per track.
+// A skeleton has no exported data here: FindBone gives a bone of that name at the skeleton's origin, the host
+// adds the IK constraints that the rig holds, and an animation state keeps its queue per track.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,13 +29,28 @@ namespace Spine
         }
 
         public void SetSkin(string skinName) => Skin = new Skin(skinName);
+
+        public void AddIkConstraint(IkConstraint constraint) => constraint.bone.ik = constraint;
+    }
+
+    // An IK constraint as exported data holds it: its bone points from where it stands to its target bone.
+    public class IkConstraint
+    {
+        internal readonly Bone bone, target;
+
+        public IkConstraint(Bone bone, Bone target)
+        {
+            this.bone = bone;
+            this.target = target;
+        }
     }
 
     public class Bone
     {
         public string Name { get; }
         public Skeleton Skeleton { get; }
-        public float X, Y, Rotation;
+        public float X, Y;
+        internal IkConstraint ik;
 
         public Bone(string name, Skeleton skeleton)
         {
@@ -45,6 +60,9 @@ namespace Spine
 
         public float WorldX => X * Skeleton.ScaleX;
         public float WorldY => Y * Skeleton.ScaleY;
+
+        // A bone keeps its setup rotation, 0, unless an IK constraint turns it toward its target.
+        public float Rotation => ik == null ? 0f : (float)System.Math.Atan2(ik.target.Y - Y, ik.target.X - X) * Mathf.Rad2Deg;
 
         // A flipped skeleton mirrors its bones' rotation.
         public float WorldRotationX => Skeleton.ScaleX < 0 ? 180f - Rotation : Rotation;

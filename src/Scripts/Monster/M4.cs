@@ -32,6 +32,7 @@ public class M4 : MonsterBase
     public override void SetDead(DamageArea area = null)
     {
         isDead = true;
+        characterState = CharacterState.KilledByBodyShot;
         this.checkCollider.enabled = false;
         animator.SetTrigger("Dead0");
         this.audioPlayer.Play("dead0");

@@ -112,7 +112,8 @@ public class Engine : MonoBehaviour
         }
 
         currentSceneIndex = to;
-        audio.SceneBGM(to, true);
+        // The main menu starts its music itself once its logo has ended
+        if (to != SceneIndex.MainMenu) audio.SceneBGM(to, true);
         loadingCallback?.Invoke();
 
         if (toMap != MapIndex.None)
