@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Reflection;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -129,7 +129,9 @@ namespace UnityEngine
         // The ray is cast in the box's own axes, about its transform, and the normal of the face it hits turned back.
         private static bool Cast(Collider2D c, Vector2 origin, Vector2 dir, float maxDistance, out float t, out Vector2 normal)
         {
-            var turn = Quaternion.Euler(0, 0, c.transform.eulerAngles.z);
+            var rotation = c.transform.rotation;
+            if (rotation.z == 0) return Cast(c.bounds, origin, dir, maxDistance, out t, out normal);
+            var turn = Quaternion.Euler(0, 0, rotation.eulerAngles.z);
             var back = Quaternion.Inverse(turn);
             Vector3 pivot = c.transform.position;
             Bounds b = c.bounds;
