@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -161,6 +162,7 @@ public class FlowTests : GameTest
     [Fact]
     public void AGameSaveAndASettingReadBackEqualFromDisk()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma for the decimal point
         StartNewGame();
         var saves = Saves.Instance;
         var lab = saves.activeGameSave.mapSaves[(int)MapIndex.OriginalLab];
@@ -172,6 +174,7 @@ public class FlowTests : GameTest
         lab.enemyDictionary["m1"] = new EnemyInfo { state = CharacterState.KilledByHeadShot, faceDir = -1, position = new Vector3(70, 0, 0) };
         saves.activeGameSave.config.leaveMapIndex = MapIndex.Home;
         saves.activeGameSave.playerSave.bodyFluid = 0.25f;
+        saves.activeGameSave.config.totalGamePlayTime = 12.5f;
         saves.WriteActiveGameSaveToFile();
         saves.gameSetting.musicVolume = 0.3f;
         saves.gameSetting.language = Language.TraditionalChinese;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +14,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected GameTest()
     {
@@ -21,6 +23,7 @@ public abstract class GameTest : IDisposable
 
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = culture;
         var errors = Host.errors.ToList();
         Host.Reset();
         Directory.Delete(dataPath, true);

@@ -63,13 +63,18 @@ public class PlayerTests : GameTest
     public void TheRampCarriesThePlayerUpAlongItsSlopeAndDownItWithoutLeavingIt()
     {
         StartNewGame();
-        Run("mouse -10 1", "hold A 60", "wait 0.5");
+        Run("mouse -10 1", "hold A 1");
+        float flatStep = -Player.transform.position.x;
+        Run("hold A 59", "wait 0.5");
         var position = Player.transform.position;
         Assert.True(position.x > -2.9f);
         // his front foot meets the 30 degree ramp at x -1.24
         Assert.Equal((-1.24f - position.x) * Mathf.Tan(30 * Mathf.Deg2Rad), position.y, 0.02f);
         Run("wait 1");
         Assert.Equal(position.y, Player.transform.position.y, 0.001f);
+        // a step up the slope goes as far along it as a step on the flat
+        Run("hold A 1");
+        Assert.Equal(flatStep * Mathf.Cos(30 * Mathf.Deg2Rad), position.x - Player.transform.position.x, 0.002f);
 
         var console = System.Console.Out;
         var log = new StringWriter();
@@ -78,6 +83,15 @@ public class PlayerTests : GameTest
         System.Console.SetOut(console);
         Assert.DoesNotContain("Gap", log.ToString());
         Assert.Equal(0f, Player.transform.position.y, 0.001f);
+    }
+
+    [Fact]
+    public void APlayerSunkIntoTheFloorWalksOutOfIt()
+    {
+        StartNewGame();
+        Place(10, -0.3f);
+        Run("mouse 20 1", "hold D 30");
+        Assert.True(Player.transform.position.x > 11);
     }
 
     [Fact]
@@ -196,6 +210,18 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void AnEmptyClipFiresNothingWithAutoReloadOff()
+    {
+        StartNewGame();
+        Interactive.Set("autoReload", false);
+        Inventory.gunClipBulletCountDictionary[(GunSO)Item(ItemUniqueType.Gun_Pistol)] = 0;
+        Run("mouse 10 1.3");
+        Shoot();
+        Assert.Empty(Object.FindObjectsOfType<Bullet>());
+        Assert.False(Plays(Animator, "Reload"));
+    }
+
+    [Fact]
     public void AnEmptyClipReloadsByItself()
     {
         StartNewGame();
@@ -252,6 +278,22 @@ public class PlayerTests : GameTest
         Run("down Q", "wait 1");
         Assert.Equal(1f, Camera.main.orthographicSize, 0.01f);
         Assert.Equal(Player.transform.position.x, Camera.main.transform.position.x, 0.1f);
+    }
+
+    [Fact]
+    public void ASwitchCutShortByAHardLandingLeavesTheWeaponMarksWhereTheyRest()
+    {
+        StartNewGame();
+        Run("mouse 10 1.3", "hold D 50", "press E", "wait 1");
+        Place(10, 7);
+        while (Player.transform.position.y + Controller.velocity.y * 10 / 60f > 0)
+            Host.Step();
+        Run("press Alpha1");
+        while (Interactive.isSwitchingWeapon)
+            Host.Step();
+        Run("press Alpha2", "wait 1");
+        Assert.Equal(0f, ((RectTransform)Find<CanvasGroup>("SecondaryMark").transform).anchoredPosition.y, 0.01f);
+        Assert.Equal(20f, ((RectTransform)Find<CanvasGroup>("MainMark").transform).anchoredPosition.y, 0.01f);
     }
 
     [Fact]

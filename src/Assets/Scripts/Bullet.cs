@@ -25,10 +25,7 @@ public class Bullet : MonoBehaviour
     {
         transform.position = pose.position;
         SetRandomVelocity(pose.rotation);
-        if (faceDir == -1)
-        {
-            visual.eulerAngles = new Vector3(0f, 0f, 180f);
-        }
+        visual.eulerAngles = new Vector3(0f, 0f, faceDir == -1 ? 180f : 0f);
         StartCoroutine(DoRecycle());
     }
 

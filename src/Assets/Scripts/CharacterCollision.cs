@@ -73,7 +73,7 @@ public class CharacterCollision : CollisionBase
             RaycastHit2D hit = Physics2D.Raycast(rayOrigin, dir * Vector2.right, rayLength, mask);
             if (hit)
             {
-                if(hit.distance == 0 && hit.collider.gameObject.layer == (int)terrainLayer)
+                if(hit.distance == 0 && (terrainLayer & (1 << hit.collider.gameObject.layer)) != 0)
                 {
                     continue;
                 }
@@ -84,7 +84,7 @@ public class CharacterCollision : CollisionBase
                     if (slopeAngle != collisionInfo.prevSlopeAngle)
                     {
                         distanceToSlopeStart = hit.distance - skinWidth;
-                        moveAmount.x -= distanceToSlopeStart;
+                        moveAmount.x -= distanceToSlopeStart * dir;
                     }
                     DoClimb(ref moveAmount, slopeAngle);
                     moveAmount.x += distanceToSlopeStart * dir;

@@ -157,9 +157,9 @@ public class PlayerController : MonoBehaviour
         else
         {
             jumpCoyoteTimeFrameLeft--;
-            jumpBufferFrameLeft--;
             rollBufferFrameLeft--;
         }
+        jumpBufferFrameLeft--;
 
         input = Vector2.zero;
         wasGrounded = collision.collisionInfo.below;

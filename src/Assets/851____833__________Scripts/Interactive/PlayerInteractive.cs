@@ -901,8 +901,8 @@ public class PlayerInteractive : MonoBehaviour
         diffBase = Mathf.Abs(diffBase) < Mathf.Abs(diffY) ? diffBase : diffY;
         Vector2 cameraBorderPoint = new Vector2(k == 0 ? diffX : diffBase / k, diffBase) + (Vector2)aimPointStart;
 
-        float distanceCameraToPoint = (cameraBorderPoint - (Vector2)GetBoneWorldPos(pistolAimTargetBone)).magnitude
-            + (GetBoneWorldPos(aimBaseBone) - GetBoneWorldPos(pistolAimTargetBone)).magnitude;
+        float distanceCameraToPoint = (cameraBorderPoint - (Vector2)aimPointStart).magnitude
+            + (GetBoneWorldPos(aimBaseBone) - aimPointStart).magnitude;
 
         RaycastHit2D hit = Physics2D.Raycast(aimPointStart, direction, distanceCameraToPoint, hitLayer);
 
@@ -964,8 +964,9 @@ public class PlayerInteractive : MonoBehaviour
             return false;
         if (alreadyShoot && !selectedGun.canRepeat)
             return false;
-        if (inventory.GetCount(selectedGun) == 0 && autoReload) {
-            TryReload();
+        if (inventory.GetCount(selectedGun) == 0) {
+            if (autoReload)
+                TryReload();
             return false;
         }
         return true;
@@ -1004,10 +1005,12 @@ public class PlayerInteractive : MonoBehaviour
             SetAimWeight(prevAimWeight, true);
             prevAimWeight = -1f;
         }
-        if (selectedGun.gunType == GunType.RRifle)
+        if (selectedGun.gunType == GunType.RRifle || selectedGun.gunType == GunType.Mp)
             audio.Stop("reloadRifle");
         else if (selectedGun.gunType == GunType.Pistol)
             audio.Stop("reloadPistol");
+        else if (selectedGun.gunType == GunType.Mg)
+            audio.Stop("reloadMg");
     }
 
     public void Reload() {

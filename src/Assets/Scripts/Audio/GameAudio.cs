@@ -74,7 +74,7 @@ public class GameAudio : MonoBehaviour
     public void SetVolume(float master = -1, float sfx = -1, float music = -1)
     {
         float LinearVolume(float value) {
-            return (Mathf.Log10(value) * 20);
+            return (Mathf.Log10(Mathf.Max(value, 0.0001f)) * 20);
         }
         if(master != -1)
             masterMixer.SetFloat("masterVolume", LinearVolume(master));

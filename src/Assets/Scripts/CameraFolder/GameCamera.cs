@@ -100,7 +100,8 @@ public class GameCamera : MonoBehaviour
         }
         pos.z = -10;
         targetPos      = pos + (Vector3.up * distance);
-        targetZoomSize = zoomSize;
+        if (zoomSize != -1)
+            targetZoomSize = zoomSize;
         if (immdiately) {
             transform.position = targetPos;
             if (zoomSize != -1) {
@@ -146,6 +147,8 @@ public class GameCamera : MonoBehaviour
         if (state == State.LockingOn) {
             return;
         }
+        if (playerInteractive == null)
+            return;
 
         int dir = Engine.player.faceDir;
         var playerPos = playerInteractive.transform.position;

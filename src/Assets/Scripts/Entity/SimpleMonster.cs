@@ -480,7 +480,7 @@ public class SimpleMonster : MonsterBase
             animator.SetTrigger(anpropHeadAttack);
         }
 
-        if (!foundPlayer)
+        if (state != MonsterState.Chase)
         {
             SetNewTargetPos(Engine.player.transform.position);
             FlipBaseOnPlayerPos();

@@ -199,7 +199,7 @@ public class Elevator : MonoBehaviour, IDataSaver
                 {
                     if (returnPrevLevel)
                     {
-                        targetLevel++;
+                        targetLevel = currentLevel;
                         state = State.Starting;
                         returnPrevLevel = false;
                     }

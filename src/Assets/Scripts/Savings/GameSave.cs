@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -61,7 +62,7 @@ public class GameSave {
                     gameSave.config.version = int.Parse(datas[1]);
                     gameSave.config.slotIndex = (SlotIndex) int.Parse(datas[2]);
                     gameSave.config.leaveMapIndex = (MapIndex)int.Parse(datas[3]);
-                    gameSave.config.totalGamePlayTime = float.Parse(datas[4]);
+                    gameSave.config.totalGamePlayTime = float.Parse(datas[4], CultureInfo.InvariantCulture);
                 }
                 else if(line.StartsWith("#msf")) {
                     if (mapSave == null)
@@ -98,7 +99,7 @@ public class GameSave {
 
     public void Serialize(ref List<string> lines) {
         lines.Add(String.Join(',', "#wsc_world_save_config",
-            version, (int) config.slotIndex, ((int) config.leaveMapIndex).ToString(), config.totalGamePlayTime.ToString()));
+            version, (int) config.slotIndex, ((int) config.leaveMapIndex).ToString(), config.totalGamePlayTime.ToString(CultureInfo.InvariantCulture)));
         playerSave.Serialize(ref lines);
         foreach (var mapSave in mapSaves) {
             mapSave.Serialize(ref lines);
@@ -121,8 +122,8 @@ public class PlayerSave {
     public static void Deserialize(string line, ref PlayerSave playerSave) {
         var datas = line.Split(',');
         if (line.StartsWith("state")) {
-            playerSave.hp = float.Parse(datas[1]);
-            playerSave.bodyFluid = float.Parse(datas[2]);
+            playerSave.hp = float.Parse(datas[1], CultureInfo.InvariantCulture);
+            playerSave.bodyFluid = float.Parse(datas[2], CultureInfo.InvariantCulture);
         }
         else if (line.StartsWith("inv")) {
             var info = new InventoryItemInfo();
@@ -140,7 +141,7 @@ public class PlayerSave {
     public void Serialize(ref List<string> lines) {
         lines.Add("#psf_player_start_flag");
         lines.Add(String.Join(',', "slot", gunSlotIndex, medicineSlotIndex));
-        lines.Add(String.Join(',', "state", hp, bodyFluid));
+        lines.Add(String.Join(',', "state", hp.ToString(CultureInfo.InvariantCulture), bodyFluid.ToString(CultureInfo.InvariantCulture)));
         foreach (var info in inventoryItemInfos) {
             var _info = info;
             lines.Add(String.Join(',', "inv", (int)_info.itemType, (int)_info.uniqueType,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 [Serializable]
 public class GameSetting
@@ -26,9 +27,9 @@ public class GameSetting
                     setting.prevActiveSlot = int.Parse(datas[1]);
                     break;
                 case "volume":
-                    setting.masterVolume = float.Parse(datas[1]);
-                    setting.sfxVolume = float.Parse(datas[2]);
-                    setting.musicVolume = float.Parse(datas[3]);
+                    setting.masterVolume = float.Parse(datas[1], CultureInfo.InvariantCulture);
+                    setting.sfxVolume = float.Parse(datas[2], CultureInfo.InvariantCulture);
+                    setting.musicVolume = float.Parse(datas[3], CultureInfo.InvariantCulture);
                     break;
                 case "display":
                     setting.fullscreen = datas[1] == "1";
@@ -47,7 +48,8 @@ public class GameSetting
     public void Serialize(ref List<string> lines)
     {
         lines.Add(String.Join(',', "slot", prevActiveSlot));
-        lines.Add(String.Join(',', "volume", masterVolume.ToString(), sfxVolume.ToString(), musicVolume.ToString()));
+        lines.Add(String.Join(',', "volume", masterVolume.ToString(CultureInfo.InvariantCulture), sfxVolume.ToString(CultureInfo.InvariantCulture),
+            musicVolume.ToString(CultureInfo.InvariantCulture)));
         lines.Add(String.Join(',', "display", fullscreen ? 1 : 0, (int)resolutionFlag, (int)targetFrameRate));
         lines.Add(String.Join(',', "game", disableExecuteAnimation ? 1 : 0, (int)language));
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 [Serializable]
@@ -93,11 +94,12 @@ public class MapSave
 
     private static string ToLine(Vector3 v)
     {
-        return String.Join(',', v.x.ToString(), v.y.ToString(), v.z.ToString());
+        return String.Join(',', v.x.ToString(CultureInfo.InvariantCulture), v.y.ToString(CultureInfo.InvariantCulture), v.z.ToString(CultureInfo.InvariantCulture));
     }
 
     private static Vector3 ParseVector3(string[] datas, int start)
     {
-        return new Vector3(float.Parse(datas[start]), float.Parse(datas[start + 1]), float.Parse(datas[start + 2]));
+        return new Vector3(float.Parse(datas[start], CultureInfo.InvariantCulture), float.Parse(datas[start + 1], CultureInfo.InvariantCulture),
+            float.Parse(datas[start + 2], CultureInfo.InvariantCulture));
     }
 }

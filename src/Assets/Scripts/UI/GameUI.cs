@@ -598,8 +598,7 @@ public class GameUI : MonoBehaviour {
 
         PushPage(Pages.ItemDisplay, false, false);
 
-        if (closeCallback != null)
-            pageCloseCallback = closeCallback;
+        pageCloseCallback = closeCallback;
 
         if (useAudio)
             audio.Play("itemDisplay");

@@ -59,10 +59,10 @@ public class UI_BufferValueDisplay : MonoBehaviour
         if (nextBufferUpdateTime == -1)
             nextBufferUpdateTime = Time.time + bufferUpdateWaitTime;
 
-        bufferPercentStart = percent;
+        bufferPercentStart = bufferPercent;
         bufferPercentTarget = value;
 
-        bufferPercentT = bufferPercent / (bufferPercentTarget - bufferPercentStart);
+        bufferPercentT = 0;
         percentTarget = value;
 
     }

@@ -48,10 +48,11 @@ public class SkeletonAnimationHandler : MonoBehaviour
 
     public void FireAnimation(int nameHash, int layerIndex)
     {
-        Spine.Animation targetAnimation =(Spine.Animation)animationAssetsList.Find(asset => Animator.StringToHash(asset.stateName) == nameHash).animationAsset;
+        Spine.Animation targetAnimation = animationAssetsList.Find(asset => Animator.StringToHash(asset.stateName) == nameHash)?.animationAsset?.Animation;
         if (targetAnimation == null)
         {
             Debug.LogError("Can't find match animation with given name");
+            return;
         }
 
         TrackEntry lastAnimationTrackEntry =  skeletonAnimation.AnimationState.GetCurrent(layerIndex);

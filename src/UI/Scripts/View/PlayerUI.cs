@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -49,6 +50,7 @@ public class PlayerUI : MonoBehaviour
     public static Action onClose;
 
     private RectTransform crosshairRectTransform;
+    private Dictionary<RectTransform, Vector2> markRestPositions = new Dictionary<RectTransform, Vector2>();
 
     private void Awake()
     {
@@ -188,7 +190,9 @@ public class PlayerUI : MonoBehaviour
     private IEnumerator CoUpdateWeaponMark(RectTransform rectTransform, bool showUp = true, float offset = 20f)
     {
         var start = rectTransform.anchoredPosition;
-        var end = showUp ? start + Vector2.up * offset : start - Vector2.up * offset;
+        // a mark rests down and shows up by offset, wherever a running animation has left it
+        markRestPositions.TryAdd(rectTransform, showUp ? start : start - Vector2.up * offset);
+        var end = showUp ? markRestPositions[rectTransform] + Vector2.up * offset : markRestPositions[rectTransform];
 
         float t = 0;
         while (t < 1)

@@ -206,7 +206,7 @@ public class AutoDoor : MonoBehaviour, IDataSaver
             if (!this.opening && this.underCheckCollider.IsTouchingLayers(this.characterLayers))
             {
                 this.opening = true;
-                end = start + Vector3.up * openHeight;
+                end = start;
                 start = door.position;
                 t = 0;
             }
