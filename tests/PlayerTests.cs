@@ -17,6 +17,8 @@ public class PlayerTests : GameTest
 
     private static string HpSprite => Find<Image>("Hp").sprite.name;
 
+    private static float MarkHeight(string name) => ((RectTransform)Find<CanvasGroup>(name).transform).anchoredPosition.y;
+
     private static ItemSO Item(ItemUniqueType type) => Saves.Instance.GetItemSO(type);
 
     private static float Hp()
@@ -261,8 +263,8 @@ public class PlayerTests : GameTest
 
         Run("hold D 50", "press E", "wait 0.5", "press Alpha1", "wait 1");
         Assert.Equal(ItemUniqueType.Gun_Pistol, Interactive.selectedGun.uniqueType);
-        Assert.Equal(20f, ((RectTransform)Find<CanvasGroup>("SecondaryMark").transform).anchoredPosition.y, 0.01f);
-        Assert.Equal(0f, ((RectTransform)Find<CanvasGroup>("MainMark").transform).anchoredPosition.y, 0.01f);
+        Assert.Equal(20f, MarkHeight("SecondaryMark"), 0.01f);
+        Assert.Equal(0f, MarkHeight("MainMark"), 0.01f);
 
         Place(10, 8);
         Run("wait 2", "press F", "wait 1");
@@ -292,8 +294,8 @@ public class PlayerTests : GameTest
         while (Interactive.isSwitchingWeapon)
             Host.Step();
         Run("press Alpha2", "wait 1");
-        Assert.Equal(0f, ((RectTransform)Find<CanvasGroup>("SecondaryMark").transform).anchoredPosition.y, 0.01f);
-        Assert.Equal(20f, ((RectTransform)Find<CanvasGroup>("MainMark").transform).anchoredPosition.y, 0.01f);
+        Assert.Equal(0f, MarkHeight("SecondaryMark"), 0.01f);
+        Assert.Equal(20f, MarkHeight("MainMark"), 0.01f);
     }
 
     [Fact]

@@ -192,7 +192,7 @@ public class PlayerUI : MonoBehaviour
         var start = rectTransform.anchoredPosition;
         // a mark rests down and shows up by offset, wherever a running animation has left it
         markRestPositions.TryAdd(rectTransform, showUp ? start : start - Vector2.up * offset);
-        var end = showUp ? markRestPositions[rectTransform] + Vector2.up * offset : markRestPositions[rectTransform];
+        var end = markRestPositions[rectTransform] + (showUp ? Vector2.up * offset : Vector2.zero);
 
         float t = 0;
         while (t < 1)
