@@ -16,7 +16,6 @@ public class SimpleMonster : MonsterBase
     protected bool arrived = true;
     protected bool doAttacking;
     protected bool isExecuting;
-    protected bool foundPlayer;
 
     public static int anpropDown = Animator.StringToHash("Down");
 
