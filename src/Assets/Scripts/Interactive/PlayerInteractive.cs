@@ -885,8 +885,8 @@ public class PlayerInteractive : MonoBehaviour
         }
 
         Vector3 direction;
-        float radius = GetBoneWorldRotationZ(aimBaseBone) * Mathf.Deg2Rad;
-        direction = new Vector2(Mathf.Cos(radius), Mathf.Sin(radius));
+        float angle = GetBoneWorldRotationZ(aimBaseBone) * Mathf.Deg2Rad;
+        direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
 
         Vector2 cameraPos = Camera.main.transform.position;
         // Shoot a ray to walls
@@ -1056,8 +1056,6 @@ public class PlayerInteractive : MonoBehaviour
 
         if (isAiming)
         {
-            int playerFaceDir = playerController.faceDir;
-
             Vector3 mousePos = Helper.GetWorldMousePos();
             targetBone.SetLocalPosition(GetSkeletonSpacePoint(mousePos));
         }
@@ -1132,7 +1130,7 @@ public class PlayerInteractive : MonoBehaviour
             case HomeInteractives.Shower:
                 transform.position = new Vector3(8, 0, 0);
                 homeAnimator.transform.localPosition = new Vector3(0, 0, 2.5f);
-                homeAnimator.SetTrigger("Shower");
+                homeAnimator.SetTrigger(anpropShower);
                 audio.Play("shower");
                 break;
         }
