@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class MonsterAnimStateInjured : StateMachineBehaviour
 {
-    private SimpleMonster monsterBase;
+    private SimpleMonster monster;
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         base.OnStateExit(animator, stateInfo, layerIndex);
-        if (monsterBase == null) { monsterBase = animator.GetComponentInParent<SimpleMonster>(); }
-        monsterBase.InjuredFinish();
+        if (monster == null) { monster = animator.GetComponentInParent<SimpleMonster>(); }
+        monster.InjuredFinish();
     }
 }

@@ -23,10 +23,10 @@ public class M5 : SimpleMonster
     {
         if (attackIndex != 2) { return; }
         isRolling = true;
-        float p0 = rollPercent * rollDst; 
+        float prevRollDst = rollPercent * rollDst; 
         rollPercent += Time.deltaTime / rollTime;
         rollPercent = Mathf.Clamp01(rollPercent);
-        float xVelocity = (rollPercent * rollDst - p0) / Time.deltaTime * faceDir;
+        float xVelocity = (rollPercent * rollDst - prevRollDst) / Time.deltaTime * faceDir;
         this.velocity.x = xVelocity;
         if (rollPercent == 1) { AttackFinish(); }
     }

@@ -31,10 +31,10 @@ public class M6 : SimpleMonster
         }
         arrived = false;
         isSwooping = true;
-        float p0 = swoopPercent * swoopDst; 
+        float prevSwoopDst = swoopPercent * swoopDst; 
         swoopPercent += Time.deltaTime / swoopTime;
         swoopPercent = Mathf.Clamp01(swoopPercent);
-        float xVelocity = (swoopPercent * swoopDst - p0) / Time.deltaTime * faceDir;
+        float xVelocity = (swoopPercent * swoopDst - prevSwoopDst) / Time.deltaTime * faceDir;
         this.velocity.x = xVelocity;
         attackInfos[0].collider.transform.position = GetBoneWorldPos(attackBone);
     }

@@ -113,13 +113,13 @@ public class PlayerController : MonoBehaviour
         }
         if (!(wasGrounded) && collision.collisionInfo.below)
         {
-            var gap = Mathf.Abs(transform.position.y - awayHeight);
-            print("Gap : " + gap);
-            var calDamage = Mathf.InverseLerp(minMaxFallHeight.x, minMaxFallHeight.y, gap) * player.maxHp;
-            print("damage : " + calDamage);
-            if (calDamage > 0)
+            var fallHeight = Mathf.Abs(transform.position.y - awayHeight);
+            print("Gap : " + fallHeight);
+            var fallDamage = Mathf.InverseLerp(minMaxFallHeight.x, minMaxFallHeight.y, fallHeight) * player.maxHp;
+            print("damage : " + fallDamage);
+            if (fallDamage > 0)
             {
-                player.TakeDamage(DamageType.Fall, calDamage, AttackType.None);
+                player.TakeDamage(DamageType.Fall, fallDamage, AttackType.None);
             }
         }
     }
@@ -190,9 +190,9 @@ public class PlayerController : MonoBehaviour
         {
             velocity.x = 0;
         }
-        Vector2 moveMent = velocity * Time.deltaTime;
+        Vector2 moveAmount = velocity * Time.deltaTime;
         prevPos = transform.position;
-        collision.Move(moveMent, false);
+        collision.Move(moveAmount, false);
     }
     public void FlipTo(bool right)
     {
@@ -245,9 +245,9 @@ public class PlayerController : MonoBehaviour
             targetVelocityX = (player.playerType == PlayerType.Combat ? combatRunSpeed : homeRunSpeed) * input.x;
         }
 
-        float speedToNeed = (targetVelocityX == 0 ? groundDec : groundAcc);
+        float acceleration = (targetVelocityX == 0 ? groundDec : groundAcc);
 
-        velocity.x = Mathf.MoveTowards(velocity.x, targetVelocityX, speedToNeed * Time.deltaTime);
+        velocity.x = Mathf.MoveTowards(velocity.x, targetVelocityX, acceleration * Time.deltaTime);
     }
 
     private void HandleJump()
@@ -364,11 +364,11 @@ public class PlayerController : MonoBehaviour
 
         if (isRolling)
         {
-            float lastEasedPercent = Easing.CubicEasingOut(rollPercent) * rollDistance;
+            float prevRollDst = Easing.CubicEasingOut(rollPercent) * rollDistance;
             rollPercent += Time.deltaTime / rollTime;
             rollPercent = Mathf.Clamp01(rollPercent);
-            float thisEaseOutPart = (Easing.CubicEasingOut(rollPercent) * rollDistance) - lastEasedPercent;
-            float targetVelocity = thisEaseOutPart / Time.deltaTime * rollDir;
+            float rollStepDst = (Easing.CubicEasingOut(rollPercent) * rollDistance) - prevRollDst;
+            float targetVelocity = rollStepDst / Time.deltaTime * rollDir;
 
             velocity.x = targetVelocity;
 

@@ -170,7 +170,7 @@ public class SimpleMonster : MonsterBase
         Vector2 playerPos = Engine.player.transform.position;
         float absDstToPlayer = Mathf.Abs(playerPos.x - transform.position.x);
         float dstToTarget = Mathf.Abs(targetPos.x - transform.position.x);
-        float faceDirToTarget = Mathf.Sign(transform.position.x - targetPos.x);
+        float dirFromTarget = Mathf.Sign(transform.position.x - targetPos.x);
 
 
         float attackRadius = attackInfos[attackIndex].attackRadius;
@@ -204,7 +204,7 @@ public class SimpleMonster : MonsterBase
                 {
                     isMovingFarther = true;
                     print("pick up farther position");
-                    Vector2 farther = playerPos + Vector2.right * minDst * faceDirToTarget;
+                    Vector2 farther = playerPos + Vector2.right * minDst * dirFromTarget;
                     SetNewTargetPos(farther, true, true);
 
                     // setMovingFarther 必需為 true
@@ -401,12 +401,12 @@ public class SimpleMonster : MonsterBase
             }
         }
 
-        float a = acc;
+        float currentAcc = acc;
         if (slowingDown)
         {
-            a *= 2;
+            currentAcc *= 2;
         }
-        velocity.x = Mathf.MoveTowards(velocity.x, xTarget, a * Time.deltaTime);
+        velocity.x = Mathf.MoveTowards(velocity.x, xTarget, currentAcc * Time.deltaTime);
         if (injured)
         {
             velocity.x = 0;
