@@ -26,8 +26,7 @@ public class M5 : SimpleMonster
         float prevRollDst = rollPercent * rollDst; 
         rollPercent += Time.deltaTime / rollTime;
         rollPercent = Mathf.Clamp01(rollPercent);
-        float xVelocity = (rollPercent * rollDst - prevRollDst) / Time.deltaTime * faceDir;
-        this.velocity.x = xVelocity;
+        this.velocity.x = (rollPercent * rollDst - prevRollDst) / Time.deltaTime * faceDir;
         if (rollPercent == 1) { AttackFinish(); }
     }
 

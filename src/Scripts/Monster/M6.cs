@@ -34,8 +34,7 @@ public class M6 : SimpleMonster
         float prevSwoopDst = swoopPercent * swoopDst; 
         swoopPercent += Time.deltaTime / swoopTime;
         swoopPercent = Mathf.Clamp01(swoopPercent);
-        float xVelocity = (swoopPercent * swoopDst - prevSwoopDst) / Time.deltaTime * faceDir;
-        this.velocity.x = xVelocity;
+        this.velocity.x = (swoopPercent * swoopDst - prevSwoopDst) / Time.deltaTime * faceDir;
         attackInfos[0].collider.transform.position = GetBoneWorldPos(attackBone);
     }
 

@@ -258,7 +258,7 @@ public class Inventory : MonoBehaviour
                     break;
                 case ItemType.Medicine:
                     var medicine = targetItemSO as MedicineSO;
-                    medicineCountDictionary[targetItemSO as MedicineSO] = inventoryItemInfo.count;
+                    medicineCountDictionary[medicine] = inventoryItemInfo.count;
                     medicineSlots[(int)medicine.medicineType] = medicine;
                     break;
                 case ItemType.Valuables: valuablesList.Add(targetItemSO as ValuableSO); break;

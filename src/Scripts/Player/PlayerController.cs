@@ -368,9 +368,7 @@ public class PlayerController : MonoBehaviour
             rollPercent += Time.deltaTime / rollTime;
             rollPercent = Mathf.Clamp01(rollPercent);
             float rollStepDst = (Easing.CubicEasingOut(rollPercent) * rollDistance) - prevRollDst;
-            float targetVelocity = rollStepDst / Time.deltaTime * rollDir;
-
-            velocity.x = targetVelocity;
+            velocity.x = rollStepDst / Time.deltaTime * rollDir;
 
             if (!collision.enableCharacterCollision && rollPercent > 0.2f)
             {
@@ -406,7 +404,7 @@ public class PlayerController : MonoBehaviour
     {
         Vector2 itsSize = boxCollider.size;
         Vector2 itsOffset = boxCollider.offset;
-        itsSize.y = 1.8f;
+        itsSize.y = Player.HEIGHT;
         boxCollider.size = itsSize;
         itsOffset.y = 0.9f;
         boxCollider.offset = itsOffset;

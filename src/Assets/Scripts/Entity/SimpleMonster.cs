@@ -118,9 +118,7 @@ public class SimpleMonster : MonsterBase
             return false;
         }
 
-        Vector2 playerPos = Engine.player.transform.position;
         Vector2 eyePos = transform.position + 1.7f * Vector3.up;
-        Vector2 eyeToPlayer = eyePos - playerPos;
 
         RaycastHit2D hitPlayer = Physics2D.Raycast(eyePos, Vector2.right * faceDir,
                                                    monsterSetting.viewDst, playerLayer);
