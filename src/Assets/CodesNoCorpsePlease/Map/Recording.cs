@@ -28,6 +28,6 @@ public class Recording : WorldTrigger, IDialogHolder
 
     private void ResetInteractiveTimer()
     {
-        nextInteractiveTime = Time.time + 1.5f;
+        nextInteractiveTime = Time.time + Values.interactiveDelayTime;
     }
 }

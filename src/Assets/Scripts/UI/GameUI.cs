@@ -287,7 +287,7 @@ public class GameUI : MonoBehaviour {
             return;
         }
 
-        if (uiState == 0) {
+        if (uiState == Pages.KillDisplay) {
             killDisplayPage.UpdateVisual();
             killDisplayPage.HandleInput(Input.GetKeyDown(KeyCode.Escape), Input.GetKeyDown(KeyCode.R));
 
@@ -368,9 +368,9 @@ public class GameUI : MonoBehaviour {
     private IEnumerator SimpleFade(bool open, CanvasGroup page, float duration, System.Action callback) {
         if (duration == -1) {
             if (open)
-                duration = .2f;
+                duration = Values.uiDefaultFadeInTime;
             else
-                duration = .1f;
+                duration = Values.uiDefaultFadeOutTime;
         }
 
         isFading = true;
@@ -605,7 +605,7 @@ public class GameUI : MonoBehaviour {
     }
 
     public void StartKillDisplay(KillDisplayInfo displayInfo) {
-        if (uiState == 0)
+        if (uiState == Pages.KillDisplay)
             return;
 
         killDisplayPage.Setup(displayInfo);

@@ -16,7 +16,7 @@ public class UI_PickupPage : MonoBehaviour
         icon.sprite = sprite;
         this.text.SetText(text);
 
-        nextCloseableTime = Time.time + 1.5f;
+        nextCloseableTime = Time.time + Values.interactiveDelayTime;
         clickableIcon.SetEnable(false, true);
     }
 
