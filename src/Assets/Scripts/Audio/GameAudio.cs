@@ -73,17 +73,17 @@ public class GameAudio : MonoBehaviour
 
     public void SetVolume(float master = -1, float sfx = -1, float music = -1)
     {
-        float LinearVolume(float value) {
+        float LinearToDecibels(float value) {
             return (Mathf.Log10(Mathf.Max(value, 0.0001f)) * 20);
         }
         if(master != -1)
-            masterMixer.SetFloat("masterVolume", LinearVolume(master));
+            masterMixer.SetFloat("masterVolume", LinearToDecibels(master));
         // SfxVolume [0, 1]
         if (sfx != -1)
-            masterMixer.SetFloat("sfxVolume", LinearVolume(sfx));
+            masterMixer.SetFloat("sfxVolume", LinearToDecibels(sfx));
         // MusicVolume [0, 1]
         if (music != -1) 
-            masterMixer.SetFloat("musicVolume", LinearVolume(music));
+            masterMixer.SetFloat("musicVolume", LinearToDecibels(music));
     }
     
     public void Play(string clipName, bool playOneShot = false) {

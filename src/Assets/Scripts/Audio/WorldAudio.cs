@@ -27,9 +27,9 @@ public class WorldAudio : MonoBehaviour
             return;
         if(!attenuate)
             return;
-        float d = Vector2.Distance(transform.position, Engine.player.transform.position);
+        float distance = Vector2.Distance(transform.position, Engine.player.transform.position);
         foreach (var worldSound in worldSounds) {
-            worldSound.volume2D.UpdateVolume(d);
+            worldSound.volume2D.UpdateVolume(distance);
         }
     }
 

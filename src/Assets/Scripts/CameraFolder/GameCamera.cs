@@ -83,8 +83,8 @@ public class GameCamera : MonoBehaviour
         transform.position = Vector3.SmoothDamp(transform.position, targetPos, ref velocity, smoothTime);
         // update zoom size
         if (state == State.ZoomingOnPlayer) {
-            float moveSpeed = 5f;
-            cam.orthographicSize = Mathf.MoveTowards(cam.orthographicSize, targetZoomSize, moveSpeed * Time.deltaTime);
+            float playerZoomSpeed = 5f;
+            cam.orthographicSize = Mathf.MoveTowards(cam.orthographicSize, targetZoomSize, playerZoomSpeed * Time.deltaTime);
         }
         else {
             bool zoomOut = targetZoomSize < cam.orthographicSize;

@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class ScreenEffect : MonoBehaviour
 {
-    static int shpropHitPercent = Shader.PropertyToID("hitFactor");
-    static int shpropHealPercent = Shader.PropertyToID("healFactor");
+    static int shpropHitFactor = Shader.PropertyToID("hitFactor");
+    static int shpropHealFactor = Shader.PropertyToID("healFactor");
 
     private float healPercent, hitPercent;
     private float healFactor, hitFactor;
@@ -52,8 +52,8 @@ public class ScreenEffect : MonoBehaviour
     }
 
     private void OnRenderImage(RenderTexture src, RenderTexture target) {
-        screenMat.SetFloat(shpropHitPercent, hitFactor);
-        screenMat.SetFloat(shpropHealPercent, healFactor);
+        screenMat.SetFloat(shpropHitFactor, hitFactor);
+        screenMat.SetFloat(shpropHealFactor, healFactor);
         Graphics.Blit(src, target, screenMat);
     }
 }

@@ -468,8 +468,8 @@ public class GameUI : MonoBehaviour {
         if (pagesStack.Count == 0)
             return;
 
-        Pages formuer = pagesStack.Pop();
-        SetActiveUIGroup(false, formuer);
+        Pages formerPage = pagesStack.Pop();
+        SetActiveUIGroup(false, formerPage);
 
         if (pagesStack.TryPeek(out Pages target)) {
             SetActiveUIGroup(true, target);
@@ -521,9 +521,9 @@ public class GameUI : MonoBehaviour {
         displayBoss = monster;
 
         if (immdiately) {
-            float a = active ? 1 : 0;
+            float alpha = active ? 1 : 0;
 
-            bossHpMat.SetFloat(shpropAlpha, a);
+            bossHpMat.SetFloat(shpropAlpha, alpha);
             bossHp.gameObject.SetActive(active);
             return;
         }
@@ -540,8 +540,8 @@ public class GameUI : MonoBehaviour {
                 t += Time.deltaTime / duration;
                 t = Mathf.Clamp01(t);
 
-                float a = active ? t : 1 - t;
-                bossHpMat.SetFloat(shpropAlpha, a);
+                float alpha = active ? t : 1 - t;
+                bossHpMat.SetFloat(shpropAlpha, alpha);
                 yield return null;
             }
 

@@ -75,10 +75,10 @@ public class InventoryItem : MonoBehaviour, IBeginDragHandler, IEndDragHandler, 
 
     private SlotInfo FindSlotInfo(PointerEventData eventData) {
         SlotInfo outInfo = new SlotInfo();
-        List<RaycastResult> Info = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(eventData, Info);
+        List<RaycastResult> results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(eventData, results);
 
-        foreach (var result in Info) {
+        foreach (var result in results) {
             if (result.gameObject == gameObject)
                 continue;
 

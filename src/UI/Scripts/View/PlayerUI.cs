@@ -128,8 +128,8 @@ public class PlayerUI : MonoBehaviour
         var secondaryCanvasGroup = secondaryWeaponMark.GetComponent<CanvasGroup>();
         secondaryCanvasGroup.alpha = 0;
 
-        var mainCancasGroup = mainWeaponMark.GetComponent<CanvasGroup>();
-        mainCancasGroup.alpha = 0;
+        var mainCanvasGroup = mainWeaponMark.GetComponent<CanvasGroup>();
+        mainCanvasGroup.alpha = 0;
 
         foreach (var gun in inventory.gunSlots)
         {
@@ -141,7 +141,7 @@ public class PlayerUI : MonoBehaviour
                     secondaryCanvasGroup.alpha = 1;
                     break;
                 case WeaponLevel.Main:
-                    mainCancasGroup.alpha = 1;
+                    mainCanvasGroup.alpha = 1;
                     break;
                 case WeaponLevel.Special:
                     specialMarkCanvasGroup.alpha = 1;

@@ -38,15 +38,15 @@ public class UI_MessageDisplay : MonoBehaviour
         var t = 0f;
 
         var showTime = 0.3f;
-        var a = 0f;
+        var eased = 0f;
         while (t < 1f)
         {
             t += Time.deltaTime / showTime;
             t = Mathf.Clamp01(t);
 
-            a = Easing.CubicEasingOut(t);
-            canvasGroup.alpha = a;
-            rectTransform.anchoredPosition = Vector2.Lerp(startPos, endPos, a);
+            eased = Easing.CubicEasingOut(t);
+            canvasGroup.alpha = eased;
+            rectTransform.anchoredPosition = Vector2.Lerp(startPos, endPos, eased);
 
             yield return null;
         }
@@ -56,15 +56,15 @@ public class UI_MessageDisplay : MonoBehaviour
 
         var hideTime = 0.2f;
         t = 0f;
-        a = 0f;
+        eased = 0f;
         while (t < 1f)
         {
             t += Time.deltaTime / hideTime;
             t = Mathf.Clamp01(t);
 
-            a = Easing.CubicEasingOut(t);
-            canvasGroup.alpha = 1f - a;
-            rectTransform.anchoredPosition = Vector2.Lerp(endPos, startPos, a);
+            eased = Easing.CubicEasingOut(t);
+            canvasGroup.alpha = 1f - eased;
+            rectTransform.anchoredPosition = Vector2.Lerp(endPos, startPos, eased);
 
             yield return null;
         }
