@@ -2,15 +2,15 @@ using UnityEngine;
 
 public class AnimStateSwitchWeapon : StateMachineBehaviour
 {
-    private PlayerInteractive playerItem;
+    private PlayerInteractive playerInteractive;
 
     override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        if(playerItem == null)
+        if(playerInteractive == null)
         {
-            playerItem = animator.GetComponentInParent<PlayerInteractive>();
+            playerInteractive = animator.GetComponentInParent<PlayerInteractive>();
         }
 
-        playerItem.SwitchWeaponFinish();
+        playerInteractive.SwitchWeaponFinish();
     }
 }

@@ -2,17 +2,17 @@ using UnityEngine;
 
 public class AnimStateThrow : StateMachineBehaviour
 {
-    private PlayerInteractive playerItem;
+    private PlayerInteractive playerInteractive;
 
     override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         base.OnStateExit(animator, stateInfo, layerIndex);
 
-        if (playerItem == null)
+        if (playerInteractive == null)
         {
-            playerItem = animator.GetComponentInParent<PlayerInteractive>();
+            playerInteractive = animator.GetComponentInParent<PlayerInteractive>();
         }
 
-        playerItem.ThrowFinish();
+        playerInteractive.ThrowFinish();
     }
 }

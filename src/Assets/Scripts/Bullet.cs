@@ -31,8 +31,8 @@ public class Bullet : MonoBehaviour
 
     private void SetRandomVelocity(Quaternion rotation)
     {
-        float rad = Random.Range(-30f, 30f);
-        Vector2 dir = new Vector2(Mathf.Cos(rad * Mathf.Deg2Rad), Mathf.Sin(rad * Mathf.Deg2Rad));
+        float angle = Random.Range(-30f, 30f);
+        Vector2 dir = new Vector2(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad));
         dir = rotation * dir;
         dir.x *= -1; // Fix pos bug
         dir.Normalize();

@@ -121,13 +121,13 @@ public class PlatformController : CollisionBase
                         {
                             touchTransforms.Add(hit.transform);
 
-                            float _xMove = directionY == 1 ? moveAmount.x : 0;
-                            float _yMove = moveAmount.y - (hit.distance - skinWidth) * directionY;
+                            float pushX = directionY == 1 ? moveAmount.x : 0;
+                            float pushY = moveAmount.y - (hit.distance - skinWidth) * directionY;
 
                             PassengerInfo passenger = new PassengerInfo()
                             {
                                 transform = hit.transform,
-                                moveAmount = new Vector2(_xMove, _yMove),
+                                moveAmount = new Vector2(pushX, pushY),
                                 isStandingOnPlatform = directionY == 1,
                                 moveBeforePlatform = true
                             };

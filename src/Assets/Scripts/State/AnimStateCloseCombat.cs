@@ -2,16 +2,16 @@ using UnityEngine;
 
 public class AnimStateCloseCombat : StateMachineBehaviour
 {
-    private PlayerInteractive playerItem;
+    private PlayerInteractive playerInteractive;
 
     override public void OnStateExit(Animator animator,
         AnimatorStateInfo stateInfo, int layerIndex)
     {
         base.OnStateExit(animator, stateInfo, layerIndex);
-        if (playerItem == null)
+        if (playerInteractive == null)
         {
-            playerItem = animator.GetComponentInParent<PlayerInteractive>();
+            playerInteractive = animator.GetComponentInParent<PlayerInteractive>();
         }
-        playerItem.CloseCombatFinish();
+        playerInteractive.CloseCombatFinish();
     }
 }

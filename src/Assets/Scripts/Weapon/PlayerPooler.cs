@@ -22,15 +22,15 @@ public class PlayerPooler : MonoBehaviour
     {
         for (int i = 0; i < bulletPoolerAmount; i++)
         {
-            var bullet = Instantiate(bulletRiflePrefab, bulletsHolder);
-            bullet.Setup(this);
-            bullet.gameObject.SetActive(false);
-            rifleBulletPool.Enqueue(bullet);
+            var rifleBullet = Instantiate(bulletRiflePrefab, bulletsHolder);
+            rifleBullet.Setup(this);
+            rifleBullet.gameObject.SetActive(false);
+            rifleBulletPool.Enqueue(rifleBullet);
 
-            var bullet1 = Instantiate(bulletPistolPrefab, bulletsHolder);
-            bullet1.Setup(this);
-            bullet1.gameObject.SetActive(false);
-            pistolBulletPool.Enqueue(bullet1);
+            var pistolBullet = Instantiate(bulletPistolPrefab, bulletsHolder);
+            pistolBullet.Setup(this);
+            pistolBullet.gameObject.SetActive(false);
+            pistolBulletPool.Enqueue(pistolBullet);
         }
 
         for (int i = 0; i < bulletTracerAmount; i++)

@@ -128,7 +128,7 @@ public class AutoDoor : MonoBehaviour, IDataSaver
 
     public void DoTrigger()
     {
-        StartCoroutine(SubCloseDoor());
+        StartCoroutine(SubToggleDoor());
     }
 
     private void OnEnable()
@@ -174,7 +174,7 @@ public class AutoDoor : MonoBehaviour, IDataSaver
         }
     }
 
-    private IEnumerator SubCloseDoor()
+    private IEnumerator SubToggleDoor()
     {
         onStart?.Invoke();
 
