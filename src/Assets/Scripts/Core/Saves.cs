@@ -129,9 +129,9 @@ public class Saves : MonoBehaviour
             gameSetting = new GameSetting()
             {
                 prevActiveSlot = -1,
-                masterVolume = 0.8f,
-                sfxVolume = 1,
-                musicVolume = 1,
+                masterVolume = Values.DefaultMasterVolume,
+                sfxVolume = Values.DefaultSfxVolume,
+                musicVolume = Values.DefaultMusicVolume,
                 disableExecuteAnimation = false,
                 resolutionFlag = ResolutionFlag.DefaultResolution,
                 targetFrameRate = TargetFrameRate._120,
