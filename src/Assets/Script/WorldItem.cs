@@ -61,8 +61,7 @@ public class WorldItem : WorldTrigger,IDataSaver
         {
             return;
         }
-        bool oldIsUsed = mapData.itemCollectDictionary[guid.id];
-        used = oldIsUsed;
+        used = mapData.itemCollectDictionary[guid.id];
         
         if (used)
         {

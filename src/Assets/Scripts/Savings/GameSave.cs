@@ -70,8 +70,7 @@ public class GameSave {
                     dataFlag = DataFlag.MapSave;
                 }
                 else if(line.StartsWith("#mef")) {
-                    int i = (int)mapSave.mapIndex;
-                    gameSave.mapSaves[i] = mapSave;
+                    gameSave.mapSaves[(int)mapSave.mapIndex] = mapSave;
                     mapSave              = null;
                     dataFlag             = DataFlag.None;
                 }
@@ -143,9 +142,8 @@ public class PlayerSave {
         lines.Add(String.Join(',', "slot", gunSlotIndex, medicineSlotIndex));
         lines.Add(String.Join(',', "state", hp.ToString(CultureInfo.InvariantCulture), bodyFluid.ToString(CultureInfo.InvariantCulture)));
         foreach (var info in inventoryItemInfos) {
-            var _info = info;
-            lines.Add(String.Join(',', "inv", (int)_info.itemType, (int)_info.uniqueType,
-                _info.count.ToString()));
+            lines.Add(String.Join(',', "inv", (int)info.itemType, (int)info.uniqueType,
+                info.count.ToString()));
         }
         lines.Add("#pef_player_end_flag");
     }

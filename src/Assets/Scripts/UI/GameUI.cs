@@ -388,8 +388,7 @@ public class GameUI : MonoBehaviour {
             t += Time.deltaTime / duration;
             t = Mathf.Clamp01(t);
 
-            float tt = t;
-            page.alpha = open ? tt : (1 - tt);
+            page.alpha = open ? t : (1 - t);
             yield return null;
         }
 

@@ -31,8 +31,7 @@ public class UI_MainMenu : MonoBehaviour
             if (GameUI.Instance.disableUI)
                 return;
 
-            var audio = GameAudio.Instance;
-            audio.Play("button");
+            GameAudio.Instance.Play("button");
 
             GameUI.Instance.PushPage(GameUI.Pages.GameSaveSlot);
         });
@@ -48,8 +47,7 @@ public class UI_MainMenu : MonoBehaviour
             if (GameUI.Instance.disableUI)
                 return;
 
-            var audio = GameAudio.Instance;
-            audio.Play("button");
+            GameAudio.Instance.Play("button");
 
             GameUI.Instance.PushPage(GameUI.Pages.Option);
         });
@@ -65,8 +63,7 @@ public class UI_MainMenu : MonoBehaviour
             if (GameUI.Instance.disableUI)
                 return;
 
-            var audio = GameAudio.Instance;
-            audio.Play("button");
+            GameAudio.Instance.Play("button");
 
             GameUI.Instance.PushPage(GameUI.Pages.ExitAsk);
         });
@@ -82,8 +79,7 @@ public class UI_MainMenu : MonoBehaviour
             if (GameUI.Instance.disableUI)
                 return;
 
-            var audio = GameAudio.Instance;
-            audio.Play("button");
+            GameAudio.Instance.Play("button");
 
             Application.OpenURL("https://ci-en.dlsite.com/creator/00000");
         });
@@ -99,8 +95,7 @@ public class UI_MainMenu : MonoBehaviour
             if (GameUI.Instance.disableUI)
                 return;
 
-            var audio = GameAudio.Instance;
-            audio.Play("button");
+            GameAudio.Instance.Play("button");
 
             Application.OpenURL("https://twitter.com/example_studio");
         });

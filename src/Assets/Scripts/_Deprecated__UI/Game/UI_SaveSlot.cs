@@ -117,8 +117,7 @@ public class UI_SaveSlot : MonoBehaviour, IPointerClickHandler
         }
         else
         {
-            string str = LocalizationSettings.StringDatabase.GetTable("UI Text").GetEntry("UI_SAVE_EMPTY_SLOT").GetLocalizedString();
-            text.SetText($"{str}");
+            text.SetText(LocalizationSettings.StringDatabase.GetTable("UI Text").GetEntry("UI_SAVE_EMPTY_SLOT").GetLocalizedString());
             clearBtn.gameObject.SetActive(false);
         }
     }

@@ -41,8 +41,7 @@ public class ValuableWorldItem : WorldTrigger, IDataSaver
         if (!mapData.itemCollectDictionary.ContainsKey(guid.id))
             return;
 
-        var used = mapData.itemCollectDictionary[guid.id];
-        this.used = used;
+        used = mapData.itemCollectDictionary[guid.id];
     }
 
     public void Save(ref GameSave gameData, MapSave mapSave = null)
