@@ -40,8 +40,8 @@ public class InteractiveIcon : MonoBehaviour
         if (target == visualRnder.color.a) { return; }
         float speed = target > 0.5f ?
             Values.InteractiveIconFadeOutSpeed : Values.InteractiveIconFadeInSpeed;
-        float t = Mathf.MoveTowards(visualRnder.color.a, target, speed * Time.deltaTime);
-        visualRnder.SetAlpha(t);
+        float alpha = Mathf.MoveTowards(visualRnder.color.a, target, speed * Time.deltaTime);
+        visualRnder.SetAlpha(alpha);
     }
 
     private void Update()
